@@ -1,0 +1,54 @@
+using System;
+using UnityEngine;
+using DG.Tweening;
+using System.IO;
+
+/// <summary>
+/// Removes cached files on request. The object is hidden as soon as it awakes.
+/// </summary>
+public class CacheUtils : MonoBehaviour {
+
+    private void Awake() {
+        gameObject.SetActive (false);
+    }
+    public void clearUserCache() {
+        string compusersFolder = GlobalSettings.GetUsersDataFolder();
+        DirectoryInfo compusersDir = new DirectoryInfo(compusersFolder);
+
+        if (compusersDir.Exists) {
+            // Searches subfolders too, which reaches the per-user S…U… folders. Folders themselves
+            // are kept.
+            string[] commsgs = Directory.GetFiles(compusersFolder,"*",SearchOption.AllDirectories);
+            foreach (string fn in commsgs) {
+                // These names must match LocalUserCacheFileName and LocalCacheFile.
+                if (fn.EndsWith("userCache.bin")) {
+                    File.Delete(fn);
+                } else if (fn.EndsWith("UserLists.bin")) {
+                    File.Delete(fn);
+                }
+            }
+        }
+    }
+
+    public void clearCampaignCache() {
+        DirectoryInfo compcpnDir = new DirectoryInfo(GlobalSettings.LocalCampaignCache);
+
+        if (compcpnDir.Exists) {
+            DirectoryInfo dirInfo = new DirectoryInfo (GlobalSettings.LocalCampaignCache);
+
+            foreach (FileInfo fileInfo in dirInfo.GetFiles("*", SearchOption.AllDirectories)) {
+                // Only .quest and .data files are deleted. Other files stay.
+                if (fileInfo.Name.EndsWith (".quest")
+                    || fileInfo.Name.EndsWith (".data")) {
+                    fileInfo.Delete ();
+                }
+            }
+        }
+    }
+
+    public void clearARCache() {
+    }
+
+    public void clearARVideoCache() {
+    }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class QAGameResult
+{
+    public QAGameResult(int cmIndex, int quesIndex, int s, bool noRectract)
+    {
+        this.campaignIndex = cmIndex;
+        this.questionIndex = quesIndex;
+        this.score = s;
+        this.no_retract = noRectract;
+    }
+
+    public int campaignIndex { get; private set; }
+    public int questionIndex { get; private set; }
+
+    public int score { get; private set; }
+
+    public bool no_retract { get; private set; }
+}

@@ -103,7 +103,7 @@ public class AchievementManager : MonoBehaviour
                 // Replies are ignored unless the state is still GETTING.
                 if(mState == State.E_GETTING)
                 {
-                    if(resultCode == StickmenNetwork.RequestResult.Success)
+                    if(resultCode == StickmenNetwork.RequestResult.Succeed)
                     {
                         AchievementConfig config = JsonUtility.FromJson<AchievementConfig>(content);
                         // A reply that parses to null still counts as success, with a null list.

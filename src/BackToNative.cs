@@ -41,7 +41,7 @@ public class BackToNative : MonoBehaviour {
                     //如果Campaign为年级之星，则直接回到主界面，不进入Transition
                     if (StickmenNetwork.Instance.campaignData != null 
                         && StickmenNetwork.Instance.campaignData.activeCampaignTarget != null
-                        && StickmenNetwork.Instance.campaignData.activeCampaignTarget.campaignType == CampaignInfo.CampaignType.GradeChecking) {
+                        && StickmenNetwork.Instance.campaignData.activeCampaignTarget.campaignType == StickmenCampaign.CampaignType.GradeChecking) {
                         SceneManager.LoadScene (GlobalSettings.UNITY_MAIN_SCENE);
                     } else {
                         NativeInteractive.SetUnitySceneFinish(currentSceneType);

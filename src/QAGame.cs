@@ -86,7 +86,7 @@ public class QAGame : MonoBehaviour
             StickmenCampaign campaign = StickmenNetwork.Instance.campaignData.activeCampaignTarget;
             if (campaign.campaignType == StickmenCampaign.CampaignType.Indoor)
             {
-                m_UIARScanSets.startTransitionPage(activeQuestionSet.OrderID, showQuestionSet);
+                m_UIARScanSets.startTransitionPage(activeQuestionSet.OrderID, showQuestionSet, false, 0);
             }
             else if (campaign.campaignType == StickmenCampaign.CampaignType.Outdoor &&
                 campaign.questNodeType == StickmenCampaign.QuestNodeType.DM_Capture)
@@ -148,7 +148,7 @@ public class QAGame : MonoBehaviour
         currQustionIdx = 0;
         GameQuestion activeQuestion = activeQuestionSet.questionList[currQustionIdx];
 
-        if (activeQuestion.m_Type == GameQuestion.QuestType.Normal)
+        if (activeQuestion.m_Type == GameQuestion.QuestType.CommonQA)
         {
             m_UIARScanSets.setToCommonAskStage(campaignData.activeCampaignTarget, activeQuestion);
         }
@@ -171,11 +171,11 @@ public class QAGame : MonoBehaviour
             if (m_UseInnerVideoPlayer)
             {
                 m_VideoPlayManager.doPlayVideo(
-                    videoPath: path, 
-                    mode: ScreenOrientation.Portrait, 
-                    aspectRatio: 1.75f, 
-                    isLooping: false, 
-                    isAutoPlay: false);
+                    path: path, 
+                    orientation: ScreenOrientation.Portrait, 
+                    aspect: 1.75f, 
+                    processAR: false, 
+                    useIndieOrientationControl: false);
             }
             else
             {
@@ -214,7 +214,7 @@ public class QAGame : MonoBehaviour
             CampaignDataSet campaignData = StickmenNetwork.Instance.campaignData;
             GameQuestion activeQuestion = activeQuestionSet.questionList[currQustionIdx];
 
-            if (activeQuestion.m_Type == GameQuestion.QuestType.Normal)
+            if (activeQuestion.m_Type == GameQuestion.QuestType.CommonQA)
             {
                 m_UIARScanSets.setToCommonAskStage(campaignData.activeCampaignTarget, activeQuestion);
             }
@@ -273,7 +273,7 @@ public class QAGame : MonoBehaviour
                         }
                         else if (state == GameQuestionSet.ServerCheckState.Answered)
                         {
-                            if (campaignData.activeCampaignTarget.teamType == StickmenCampaign.TeamType.NoT)
+                            if (campaignData.activeCampaignTarget.teamType == StickmenCampaign.CampaignTeamType.None)
                             {
                                 UIManager.SendGameEvent("ServerAnswerRepeatedProcess");
                             }
@@ -348,7 +348,7 @@ public class QAGame : MonoBehaviour
         if (index == currQustionIdx)
         {
             GameQuestion.QuestType qType = activeQuestionSet.questionList[currQustionIdx].m_Type;
-            if (qType == GameQuestion.QuestType.Normal)
+            if (qType == GameQuestion.QuestType.CommonQA)
             {
                 m_UIARScanSets.setToAnsweredStage(correct);
             }
@@ -448,11 +448,11 @@ public class QAGame : MonoBehaviour
             if (m_UseInnerVideoPlayer)
             {
                 m_VideoPlayManager.doPlayVideo(
-                    videoPath: selPath,
-                    mode: ScreenOrientation.Portrait,
-                    aspectRatio: 1.75f,
-                    isLooping: false,
-                    isAutoPlay: false);
+                    path: selPath,
+                    orientation: ScreenOrientation.Portrait,
+                    aspect: 1.75f,
+                    processAR: false,
+                    useIndieOrientationControl: false);
             }
             else
             {

@@ -27,7 +27,8 @@ public class StickmenCampaign : System.IComparable<StickmenCampaign>
     {
         Unknown = -1,
         Indoor,
-        Outdoor
+        Outdoor,
+        GradeChecking
     }
 
     public enum CampaignTeamType

@@ -1183,7 +1183,7 @@ public class StickmenNetwork : MonoBehaviour {
 		string requestStr = USE_TRANSFER_SERVER ? m_TransferServer : m_LogicServer;
         
         UnityWebRequest request = null;
-        if (cpn.teamType == StickmenCampaign.TeamType.None)
+        if (cpn.teamType == StickmenCampaign.CampaignTeamType.None)
         {
             //api/campaign / campaignUID / detail
             string cmdStr = "api/campaign/" + cpn.campaignUID + "/detail";

@@ -1,4 +1,3 @@
-using StickmenTalkingData.Common;
 
 using UnityEngine;
 

@@ -216,7 +216,7 @@ public class UICampaignEntrance : MonoBehaviour
         }
 
         // set if trans to team-set-page
-        if (m_Campaign.teamType == StickmenCampaign.TeamType.Individual)
+        if (m_Campaign.teamType == StickmenCampaign.CampaignTeamType.None)
         {
             addUserToCampaign();
             enterCampaignScene();
@@ -290,7 +290,7 @@ public class UICampaignEntrance : MonoBehaviour
                 eventData.Add(StickmenTalkingDataUtils.CustomEvent.EnterCPN.ToString(), m_Campaign.campaignUID + "_" + m_Campaign.campaignName);
                 TalkingDataGA.OnEvent("Campaign", eventData);
 
-                if (m_Campaign.campaignType == StickmenCampaign.CampaignType.Virtual)
+                if (m_Campaign.campaignType == StickmenCampaign.CampaignType.Indoor)
                 {
                     SceneManager.LoadScene(GlobalSettings.UNITY_GAME_SCENE);
                 }

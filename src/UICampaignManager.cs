@@ -70,7 +70,7 @@ public class UICampaignManager : MonoBehaviour
 
         StickmenNetwork.Instance.OnGetServerCampaignData ((StickmenNetwork.RequestResult result) =>
         {
-            if(StickmenNetwork.RequestResult.Ok == result)
+            if(StickmenNetwork.RequestResult.Succeed == result)
             {
                 setCampaignList();
                 if(false == initialUpdate)

@@ -38,7 +38,7 @@ public class UIPanelVideoSlot : MonoBehaviour
         {
             for (int i = 0; i < thumbCache.items.Length; i++)
             {
-                StickmenNetwork.VideoThumbItem cacheItem = thumbCache.items[i];
+                StickmenNetwork.VideoThumbCacheItem cacheItem = thumbCache.items[i];
                 string localPath = StickmenNetwork.GetLocalPath(cacheItem.video_name);
 
                 // Matches the slot to the cache entry for the same local video path; only the

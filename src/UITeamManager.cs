@@ -589,7 +589,7 @@ public class UITeamManager : MonoBehaviour
 
 					if (AchievementManager.Instance != null)
 					{
-						AchievementManager.Instance.AddProgrss(AchievementManager.AchievementType.E_TEAM, -1);
+						AchievementManager.Instance.AddProgrss(AchievementManager.AchievementType.E_TEAM, -1, AchievementManager.OnAchievementEvent);
 						StickmenNetwork.Instance.onSubmitCustomKeyValue(null);
 					}
 				}
@@ -631,7 +631,7 @@ public class UITeamManager : MonoBehaviour
 	}
 	private void onFetchingTeamListFinished(StickmenNetwork.RequestResult result)
 	{
-		if (result == StickmenNetwork.RequestResult.Complete)
+		if (result == StickmenNetwork.RequestResult.Succeed)
 		{
 			// The team list is redrawn only if the selection page is still showing. Data that
 			// arrives after leaving it stays in the campaign model.
@@ -663,7 +663,7 @@ public class UITeamManager : MonoBehaviour
 	}
 	private void onFetchingTeamMemberListFinished(StickmenNetwork.RequestResult result, CampaignTeam targetTeam)
 	{
-		if (result == StickmenNetwork.RequestResult.Complete)
+		if (result == StickmenNetwork.RequestResult.Succeed)
 		{
 			// A completed reply with no team means the team no longer exists, so the view drops
 			// back to the team list.

@@ -1,0 +1,47 @@
+// Stand-in for the Unity engine's events (UnityEngine.Events). Listeners whose target is an engine
+// object are kept by Instantiate (as the inspector's persistent calls are); others are not.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.Events {
+
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
+    public abstract class UnityEventBase {
+        internal readonly List<Delegate> m_Calls = new List<Delegate>();
+
+        public void RemoveAllListeners() { m_Calls.Clear(); }
+
+        internal UnityEventBase CopyFor(Dictionary<Object, Object> map) {
+            UnityEventBase copy = (UnityEventBase)Activator.CreateInstance(GetType());
+            foreach (Delegate d in m_Calls.Where(c => c.Target is Object)) {
+                Object target = map.TryGetValue((Object)d.Target, out Object mapped) ? mapped : (Object)d.Target;
+                copy.m_Calls.Add(Delegate.CreateDelegate(d.GetType(), target, d.Method));
+            }
+            return copy;
+        }
+
+        protected void Call(params object[] args) {
+            foreach (Delegate d in m_Calls.ToList()) {
+                d.DynamicInvoke(args);
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase {
+        public void AddListener(UnityAction call) { m_Calls.Add(call); }
+        public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
+        public void Invoke() { Call(); }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase {
+        public void AddListener(UnityAction<T0> call) { m_Calls.Add(call); }
+        public void RemoveListener(UnityAction<T0> call) { m_Calls.Remove(call); }
+        public void Invoke(T0 arg0) { Call(arg0); }
+    }
+}

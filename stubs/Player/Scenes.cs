@@ -9,12 +9,19 @@ using UnityEngine.UI;
 
 namespace StickmenPlayer {
 
-    public static class Scenes {
+    public static partial class Scenes {
         static GameObject s_Global;
 
         public static void Build(string name) {
             switch (name) {
                 case "Login": Login(); break;
+                case "MainScene": case "StudentMain": MainPage(); break;
+                case "QA_Game": QAGame(); break;
+                case "Entrance": Entrance(); break;
+                case "AR_SCAN": ARScan(); break;
+                case "Video_List_View": VideoList(); break;
+                case "Plant_Recog": PlantRecog(); break;
+                case "PicFind": PicFind(); break;
                 default: Debug.Log("scene " + name + " is not built"); break;
             }
         }
@@ -37,12 +44,12 @@ namespace StickmenPlayer {
         }
 
         /// <summary>A Doozy game-event listener wired to the handler, as the inspector wires it.</summary>
-        static void Listen(Component owner, UnityAction<string> handler) {
+        internal static void Listen(Component owner, UnityAction<string> handler) {
             GameEventListener listener = owner.gameObject.AddComponent<GameEventListener>();
             listener.onGameEvent.AddListener(handler);
         }
 
-        static Button Button(string name, Component parent, UnityAction action) {
+        internal static Button Button(string name, Component parent, UnityAction action) {
             Button button = Scene.Add<Button>(name, parent);
             button.onClick.AddListener(action);
             return button;

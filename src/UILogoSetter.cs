@@ -36,7 +36,7 @@ public class UILogoSetter : MonoBehaviour {
         }
         else
         {
-            sizeDelta.y /= logoRatio;
+            sizeDelta.y *= logoRatio;
         }
                 
         m_LogoTrans.sizeDelta = sizeDelta;

@@ -32,6 +32,7 @@ namespace StickmenPlayer {
             }
             if (ServerUrl == null) {
                 FakeServer server = FakeServer.Start();
+                server.Log = Console.Out;
                 ServerUrl = server.BaseUrl;
             }
             PlantUrl = ServerUrl + "plant/";
@@ -74,6 +75,7 @@ namespace StickmenPlayer {
                     case "type": Type(arg, rest ?? ""); break;
                     case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg)); break;
                     case "press": Press(arg); break;
+                    case "drag": Drag(arg, float.Parse(rest, CultureInfo.InvariantCulture)); break;
                     case "scan": Vuforia.VuforiaHost.Scan(arg); break;
                     case "native": AndroidJavaObject.Answers[arg] = rest; break;
                     case "send": Find(arg).SendMessage(rest.Split(' ')[0], rest.Contains(' ') ? rest.Substring(rest.IndexOf(' ') + 1) : null); break;
@@ -120,7 +122,7 @@ namespace StickmenPlayer {
             if (n != null) {
                 Console.WriteLine("notification: " + n.Description);
             }
-            foreach (GameObject go in Active()) {
+            foreach (GameObject go in Active().Where(Drawn)) {
                 foreach (Component c in go.GetComponents<Component>()) {
                     if (c is Text t && t.enabled) {
                         Console.WriteLine("  " + go.name + ": " + t.text);
@@ -132,9 +134,24 @@ namespace StickmenPlayer {
                         Console.WriteLine("  " + go.name + " <button>");
                     } else if (c is Image img && img.enabled && img.sprite != null) {
                         Console.WriteLine("  " + go.name + " <image " + img.sprite.name + " " + ((RectTransform)go.transform).sizeDelta + ">");
+                    } else if (c is RawImage raw && raw.enabled && raw.texture != null) {
+                        Console.WriteLine("  " + go.name + " <image " + raw.texture.name + ">");
+                    } else if (c is Slider sl) {
+                        Console.WriteLine("  " + go.name + " <slider " + sl.value.ToString("0.00", CultureInfo.InvariantCulture) + ">");
                     }
                 }
             }
+        }
+
+        /// <summary>Not under a disabled Canvas (which draws nothing).</summary>
+        static bool Drawn(GameObject go) {
+            for (Transform t = go.transform; t != null; t = t.parent) {
+                Canvas canvas = t.GetComponent<Canvas>();
+                if (canvas != null && !canvas.enabled) {
+                    return false;
+                }
+            }
+            return true;
         }
 
         static void Tap(string target, string arg) {
@@ -164,6 +181,14 @@ namespace StickmenPlayer {
             } else {
                 go.GetComponent<Button>().onClick.Invoke();
             }
+        }
+
+        /// <summary>A drag of the named slider to the value: pointer down, value, pointer up.</summary>
+        static void Drag(string name, float value) {
+            Slider slider = Find(name).GetComponent<Slider>();
+            slider.OnPointerDown(new UnityEngine.EventSystems.PointerEventData());
+            slider.value = value;
+            slider.OnPointerUp(new UnityEngine.EventSystems.PointerEventData());
         }
 
         static void Type(string name, string text) {

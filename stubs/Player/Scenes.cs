@@ -33,7 +33,7 @@ namespace StickmenPlayer {
                 s_Global = network.gameObject;
                 network.m_LogicServer = Player.ServerUrl;
                 s_Global.AddComponent<AudioSource>();
-                s_Global.AddComponent<AchievementManager>();
+                Achievements(s_Global.AddComponent<AchievementManager>());
                 Localization localization = s_Global.AddComponent<Localization>();
                 string text = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Localization.txt")).Replace("\r\n", "\n");
                 localization.m_Texts = new[] { new Localization.LocText { m_Language = SystemLanguage.ChineseSimplified, m_Default = true, m_Localization = text } };

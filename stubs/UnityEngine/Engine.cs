@@ -93,6 +93,10 @@ namespace UnityEngine {
                 }
             }
             s_FixedTime += Time.deltaTime;
+            if (Input.AnyKeyDown) {
+                // a key's frame runs a fixed step, as each frame does on the device (30 fps), so FixedUpdate sees it
+                s_FixedTime = Mathf.Max(s_FixedTime, Time.fixedDeltaTime);
+            }
             while (s_FixedTime >= Time.fixedDeltaTime) {
                 s_FixedTime -= Time.fixedDeltaTime;
                 Broadcast("FixedUpdate");
@@ -116,6 +120,7 @@ namespace UnityEngine {
                     MethodInfo m = mb.GetType().GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                     m?.Invoke(mb, new object[] { frame, frame });
                 }
+                Broadcast("OnRenderObject");
             }
             ResumeCoroutines(true);
             SceneManagement.SceneManager.Tick();

@@ -62,6 +62,7 @@ namespace UnityEngine {
             s_Pressed.Clear();
         }
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
+        internal static bool AnyKeyDown { get { return s_Down.Count > 0; } }
         public static int touchCount { get; set; }
         public static DeviceOrientation deviceOrientation { get; set; } = DeviceOrientation.Portrait;
     }

@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine {
 
-    public struct Vector2 {
+    [Serializable] public struct Vector2 {
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static Vector2 zero { get { return new Vector2(0, 0); } }
@@ -23,7 +23,7 @@ namespace UnityEngine {
         public override string ToString() { return "(" + x + ", " + y + ")"; }
     }
 
-    public struct Vector3 {
+    [Serializable] public struct Vector3 {
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
         public Vector3(float x, float y) : this(x, y, 0) { }
@@ -39,7 +39,7 @@ namespace UnityEngine {
         public override string ToString() { return "(" + x + ", " + y + ", " + z + ")"; }
     }
 
-    public struct Quaternion {
+    [Serializable] public struct Quaternion {
         internal Vector3 m_Euler;
         public static Quaternion identity { get { return new Quaternion(); } }
         public Vector3 eulerAngles { get { return m_Euler; } set { m_Euler = value; } }
@@ -47,7 +47,7 @@ namespace UnityEngine {
         public static Quaternion Euler(float x, float y, float z) { return Euler(new Vector3(x, y, z)); }
     }
 
-    public struct Color {
+    [Serializable] public struct Color {
         public float r, g, b, a;
         public Color(float r, float g, float b, float a = 1f) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public static Color white { get { return new Color(1, 1, 1); } }
@@ -57,7 +57,7 @@ namespace UnityEngine {
         public override string ToString() { return "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")"; }
     }
 
-    public struct Rect {
+    [Serializable] public struct Rect {
         public float x, y, width, height;
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
         public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }

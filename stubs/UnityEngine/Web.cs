@@ -32,12 +32,13 @@ namespace UnityEngine {
         public static async Task<HttpAnswer> Send(string method, string url, Dictionary<string, string> headers, byte[] body, string contentType) {
             HttpAnswer answer = new HttpAnswer();
             try {
-                Uri uri = new Uri(url);
-                if (uri.IsFile) {
-                    answer.bytes = File.ReadAllBytes(uri.LocalPath);
+                if (url.StartsWith("file:")) { // as Unity reads them: "file:" + path, with any number of slashes
+                    string path = url.Substring(5).TrimStart('/');
+                    answer.bytes = File.ReadAllBytes(Path.IsPathRooted(path) ? path : "/" + path);
                     answer.code = 200;
                     return answer;
                 }
+                Uri uri = new Uri(url);
                 HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(method), uri);
                 if (body != null) {
                     message.Content = new ByteArrayContent(body);

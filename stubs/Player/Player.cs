@@ -183,8 +183,19 @@ namespace StickmenPlayer {
             }
         }
 
-        /// <summary>A drag of the named slider to the value: pointer down, value, pointer up.</summary>
+        /// <summary>A drag of the named slider to the value: pointer down, value, pointer up; or a pull
+        /// of the named scroll list's content down by that many pixels, let go where it is.</summary>
         static void Drag(string name, float value) {
+            ScrollRect scroll = Find(name).GetComponent<ScrollRect>();
+            if (scroll != null) {
+                UnityEngine.EventSystems.PointerEventData e = new UnityEngine.EventSystems.PointerEventData();
+                scroll.OnBeginDrag(e);
+                scroll.content.localPosition -= new Vector3(0, value, 0);
+                e.position = new Vector2(0, -value);
+                scroll.OnEndDrag(e);
+                scroll.content.localPosition += new Vector3(0, value, 0);
+                return;
+            }
             Slider slider = Find(name).GetComponent<Slider>();
             slider.OnPointerDown(new UnityEngine.EventSystems.PointerEventData());
             slider.value = value;

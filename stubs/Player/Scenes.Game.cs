@@ -57,8 +57,8 @@ namespace StickmenPlayer {
             area.answerUnitPrefab = AnswerUnit().gameObject;
             ui.uiQASubmitButton = area.uiBtnSubmitAnswer = Button("Submit", qa, game.onSubmitUserAnswer);
             ui.qaCorrectDenote = Scene.Add<Image>("Mark", qa);
-            ui.sprCorrect = Mark("right");
-            ui.sprIncorrect = Mark("wrong");
+            ui.sprCorrect = new Sprite { name = "right" };
+            ui.sprIncorrect = new Sprite { name = "wrong" };
 
             // the finish page: cleared, times up or expired, with the campaign's leaderboard
             Transform finish = Scene.Add<Transform>("FinishPage", gameCanvas);
@@ -87,12 +87,6 @@ namespace StickmenPlayer {
             unit.toggle.onValueChanged.AddListener(unit.onUnitToggle);
             unit.answerText = Scene.Add<Text>("AnswerText", unit.toggle);
             return unit;
-        }
-
-        static Sprite Mark(string name) {
-            Sprite sprite = Sprite.Create(new Texture2D(64, 64), new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
-            sprite.name = name;
-            return sprite;
         }
 
         static void Entrance() {

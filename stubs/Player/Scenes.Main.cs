@@ -97,7 +97,6 @@ namespace StickmenPlayer {
             MainAchievements(canvas);
             MainProfile(canvas);
             MainCaptureConsole(canvas);
-            MainCaptureConsole(canvas);
             Scene.FillAll(canvas);
         }
 

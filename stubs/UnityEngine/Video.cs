@@ -48,7 +48,7 @@ namespace UnityEngine.Video {
             }
         }
 
-        static double Seconds(string path) {
+        internal static double Seconds(string path) {
             try {
                 byte[] d = File.ReadAllBytes(path.StartsWith("file://") ? new Uri(path).LocalPath : path);
                 for (int i = 0; i + 32 < d.Length; i++) {

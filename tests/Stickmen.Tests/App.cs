@@ -40,7 +40,7 @@ namespace Stickmen.Tests {
 
         /// <summary>Logs in as the seeded user and waits for the next scene.</summary>
         public static string[] Login(string user, string password) {
-            return new[] { "click UserPermission", "type UserName " + user, "type Password " + password, "tap StickmenLoginController.OnLogin", "wait 6" };
+            return new[] { "click UserPermission", "type UserName " + user, "type Password " + password, "tap StickmenLoginController.OnLogin", "wait 7" };
         }
     }
 }

@@ -39,7 +39,7 @@ namespace Stickmen.Tests {
         public void ASecondLoginElsewhereShowsTheConflictAndReachesLogin() {
             FakeServer server = FakeServer.Start();
             User user = server.State.Users.Single(u => u.Username == "student1");
-            Task<string> run = Task.Run(() => App.Run(server, App.NewData(), Student("tap UICampaignManager.RequestServerData", "wait 1", "show",
+            Task<string> run = Task.Run(() => App.Run(server, App.NewData(), Student("drag CampaignScroll 200", "wait 1", "show",
                 "tap UINotification.HideNotification false", "wait 1", "show")));
             SpinWait.SpinUntil(() => { lock (server.State) return user.Session != null; }, 30000);
             using (HttpClient http = new HttpClient()) {

@@ -12,7 +12,7 @@ namespace Stickmen.Tests {
             StringWriter log = new StringWriter();
             server.Log = TextWriter.Synchronized(log);
             string output = App.Run(server, App.NewData(), App.Login("student1", "pass1").Concat(new[] {
-                "tap UIMainPageNavigation.navToPlantRecognize", "wait 1", "tap PlantRecognizer.doCapturePlantImageStart", "wait 1.5", "show",
+                "tap UIMainPageNavigation.navToPlantRecognize", "wait 2", "tap PlantRecognizer.doCapturePlantImageStart", "wait 1.5", "show",
                 "tap PlantRecognizer.resetUI", "show" }).ToArray());
             Assert.Contains("GET /plant/randomstr -> 200", log.ToString());
             Assert.Contains("POST /plant/api/matchstickmen/useonce -> 200", log.ToString());

@@ -49,12 +49,12 @@ namespace StickmenPlayer {
                 s_Commands.CompleteAdding();
             }) { IsBackground = true }.Start();
             while (!Engine.QuitRequested) {
-                if (s_Commands.TryTake(out string command, 15)) {
+                if (s_Commands.TryTake(out string command)) {
                     Execute(command);
                 } else if (s_Commands.IsCompleted) {
                     break;
                 }
-                Engine.Frame();
+                Frame();
             }
             return 0;
         }
@@ -88,11 +88,20 @@ namespace StickmenPlayer {
             }
         }
 
+        /// <summary>One frame, held to Application.targetFrameRate as the device's player does.</summary>
+        static void Frame() {
+            float start = Time.realtimeSinceStartup;
+            Engine.Frame();
+            int rest = (int)((1f / Application.targetFrameRate - (Time.realtimeSinceStartup - start)) * 1000);
+            if (rest > 0) {
+                Thread.Sleep(rest);
+            }
+        }
+
         public static void Wait(float seconds) {
             float end = Time.realtimeSinceStartup + seconds;
             while (Time.realtimeSinceStartup < end && !Engine.QuitRequested) {
-                Engine.Frame();
-                Thread.Sleep(15);
+                Frame();
             }
         }
 

@@ -93,10 +93,6 @@ namespace UnityEngine {
                 }
             }
             s_FixedTime += Time.deltaTime;
-            if (Input.AnyKeyDown) {
-                // a key's frame runs a fixed step, as each frame does on the device (30 fps), so FixedUpdate sees it
-                s_FixedTime = Mathf.Max(s_FixedTime, Time.fixedDeltaTime);
-            }
             while (s_FixedTime >= Time.fixedDeltaTime) {
                 s_FixedTime -= Time.fixedDeltaTime;
                 Broadcast("FixedUpdate");

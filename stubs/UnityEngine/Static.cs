@@ -62,7 +62,6 @@ namespace UnityEngine {
             s_Pressed.Clear();
         }
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
-        internal static bool AnyKeyDown { get { return s_Down.Count > 0; } }
         public static int touchCount { get; set; }
         public static DeviceOrientation deviceOrientation { get; set; } = DeviceOrientation.Portrait;
     }
@@ -70,7 +69,7 @@ namespace UnityEngine {
     public static class Application {
         public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "stickmen");
         public static string temporaryCachePath { get; set; } = Path.Combine(Path.GetTempPath(), "stickmen-cache");
-        public static int targetFrameRate { get; set; } = 60;
+        public static int targetFrameRate { get; set; } = 30;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.ChineseSimplified;
         public static void Quit() { Debug.Log("Application.Quit"); Engine.QuitRequested = true; }
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }

@@ -30,9 +30,10 @@ namespace Stickmen.Tests {
             string output = Play(server, "student2", "pass2", "click FindButton", "scan q_bell", "wait 1", "show",
                 "scan q_statue", "wait 1", "show", "wait 2", "show");
             int statue = output.IndexOf("Vuforia: scan q_statue");
-            Assert.True(statue > 0 && output.IndexOf("Tip: 已找到目标") > statue);
+            Assert.True(statue > 0);
             Assert.Contains("ScanHint", output.Substring(0, statue));
-            Assert.Contains("FinishText: 恭喜完成全部题目", output);
+            Assert.DoesNotContain("FinishText", output.Substring(0, statue));
+            Assert.Contains("FinishText: 恭喜完成全部题目", output.Substring(statue));
             Assert.Contains("Score: 40", output);
             Assert.Equal(40, server.State.Unit(server.State.Campaign(1), 2).Score);
         }

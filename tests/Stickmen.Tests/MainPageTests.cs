@@ -39,9 +39,10 @@ namespace Stickmen.Tests {
         public void ASecondLoginElsewhereShowsTheConflictAndReachesLogin() {
             FakeServer server = FakeServer.Start();
             User user = server.State.Users.Single(u => u.Username == "student1");
-            Task<string> run = Task.Run(() => App.Run(server, App.NewData(), Student("drag CampaignScroll 200", "wait 1", "show",
+            Task<string> run = Task.Run(() => App.Run(server, App.NewData(), Student("wait 5", "drag CampaignScroll 200", "wait 1", "show",
                 "tap UINotification.HideNotification false", "wait 1", "show")));
             SpinWait.SpinUntil(() => { lock (server.State) return user.Session != null; }, 30000);
+            Thread.Sleep(6000); // the player is on the main page by then, and pulls the list 5 s later
             using (HttpClient http = new HttpClient()) {
                 var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["username"] = "student1", ["password"] = "pass1" });
                 Assert.True(http.PostAsync(server.BaseUrl + "api/users/login", form).Result.IsSuccessStatusCode);

@@ -1,18 +1,14 @@
 // Stand-in for the TalkingData game analytics SDK (TalkingDataGA, TDGAAccount; global namespace):
-// nothing is sent; each call is printed through Debug.Log and each event is kept in Events.
+// nothing is sent; each call is printed through Debug.Log.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
 public static class TalkingDataGA {
-    /// <summary>Every OnEvent so far, in order, with a copy of its data.</summary>
-    public static readonly List<(string name, Dictionary<string, object> data)> Events = new List<(string, Dictionary<string, object>)>();
-
     public static void OnStart(string appId, string channelId) { Debug.Log("analytics: start " + appId + " " + channelId); }
 
     public static void OnEvent(string actionId, Dictionary<string, object> parameters) {
         Dictionary<string, object> data = parameters == null ? new Dictionary<string, object>() : new Dictionary<string, object>(parameters);
-        Events.Add((actionId, data));
         Debug.Log("analytics: " + actionId + " {" + string.Join(", ", data.Select(p => p.Key + "=" + p.Value)) + "}");
     }
 }

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace UnityEngine {
 
-    public class AndroidJavaObject : IDisposable {
+    public class AndroidJavaObject {
         /// <summary>What the native app answers to each method, as the player was told.</summary>
         public static readonly Dictionary<string, string> Answers = new Dictionary<string, string>();
         readonly string m_ClassName;
@@ -23,13 +23,11 @@ namespace UnityEngine {
         }
 
         public void Call(string methodName, params object[] args) { Answer(typeof(object), methodName, args); }
-        public T Call<T>(string methodName, params object[] args) { return (T)Answer(typeof(T), methodName, args); }
         public void CallStatic(string methodName, params object[] args) { Answer(typeof(object), methodName, args); }
         public T CallStatic<T>(string methodName, params object[] args) { return (T)Answer(typeof(T), methodName, args); }
         public T GetStatic<T>(string fieldName) {
             return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(m_ClassName + "." + fieldName) : default(T);
         }
-        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject {

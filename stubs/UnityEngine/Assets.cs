@@ -8,9 +8,9 @@ using System.IO.Compression;
 
 namespace UnityEngine {
 
-    public enum TextureFormat { RGB24, RGBA32, BGRA32, RGB565, ARGB32 }
+    public enum TextureFormat { RGB24, RGBA32, BGRA32, RGB565 }
     public enum TextureWrapMode { Repeat, Clamp }
-    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum FilterMode { Point, Bilinear }
 
     public class Texture : Object {
         public virtual int width { get; set; }
@@ -52,7 +52,6 @@ namespace UnityEngine {
         }
 
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true) { }
-        public void Apply() { }
         public byte[] EncodeToJPG() { return EncodeToPNG(); }
 
         /// <summary>A blank (white) picture of the texture's size, as a real PNG.</summary>
@@ -106,7 +105,6 @@ namespace UnityEngine {
     public class RenderTexture : Texture {
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
-        public static void ReleaseTemporary(RenderTexture temp) { }
     }
 
     public class Sprite : Object {
@@ -120,12 +118,8 @@ namespace UnityEngine {
 
     public class Material : Object {
         public Texture mainTexture { get; set; }
-        public Color color { get; set; } = Color.white;
-        public Vector2 mainTextureOffset { get; set; }
         public Vector2 mainTextureScale { get; set; } = Vector2.one;
         public void SetFloat(string name, float value) { }
-        public void SetTextureOffset(string name, Vector2 offset) { mainTextureOffset = offset; }
-        public void SetTextureScale(string name, Vector2 scale) { mainTextureScale = scale; }
     }
 
     public class Renderer : Component {
@@ -147,20 +141,14 @@ namespace UnityEngine {
         public static void Blit(Texture source, RenderTexture dest) { }
     }
 
-    public class AudioClip : Object { }
-
     public class AudioSource : Behaviour {
-        public AudioClip clip;
         public bool mute;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; Debug.Log("AudioSource.Play " + name); }
-        public void Stop() { isPlaying = false; }
     }
 
     public class Animator : Behaviour {
         public string m_State;
         public void Play(string stateName) { m_State = stateName; }
-        public void SetTrigger(string name) { m_State = name; }
-        public void SetBool(string name, bool value) { }
     }
 }

@@ -379,7 +379,7 @@ namespace UnityEngine {
         }
 
         static GameObject CopyTree(GameObject source, Dictionary<Object, Object> map) {
-            GameObject copy = new GameObject(source.name, false) { m_ActiveSelf = source.m_ActiveSelf, tag = source.tag, layer = source.layer };
+            GameObject copy = new GameObject(source.name, false) { m_ActiveSelf = source.m_ActiveSelf };
             map[source] = copy;
             map[source.transform] = copy.transform;
             foreach (Component c in source.m_Components.Skip(1)) {

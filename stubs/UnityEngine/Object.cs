@@ -30,12 +30,8 @@ namespace UnityEngine {
         public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Clone(original, parent); }
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Engine.Clone(original, parent); }
-        public static Object Instantiate(Object original) { return Engine.Clone(original, null); }
-        public static Object Instantiate(Object original, Transform parent) { return Engine.Clone(original, parent); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, null); }
 
         public static void Destroy(Object obj) { Engine.Destroy(obj, false); }
-        public static void Destroy(Object obj, float t) { Engine.Destroy(obj, false); }
         public static void DestroyImmediate(Object obj) { Engine.Destroy(obj, true); }
         public static void DontDestroyOnLoad(Object target) {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -52,8 +48,6 @@ namespace UnityEngine {
         internal bool m_ActiveSelf = true;
         internal bool m_Asset;
         internal bool m_DontDestroy;
-        public string tag = "Untagged";
-        public int layer;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
@@ -105,15 +99,6 @@ namespace UnityEngine {
         public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) {
             return Engine.Tree(this).Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.m_Components).OfType<T>().ToArray();
-        }
-        public T GetComponentInParent<T>() {
-            for (Transform t = transform; t != null; t = t.m_Parent) {
-                T c = t.gameObject.GetComponent<T>();
-                if (c != null) {
-                    return c;
-                }
-            }
-            return default(T);
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -169,16 +154,11 @@ namespace UnityEngine {
         public GameObject gameObject { get { return m_GameObject; } }
         public Transform transform { get { return m_GameObject.transform; } }
         public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
-        public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_GameObject.SendMessage(methodName, value, options); }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_GameObject.BroadcastMessage(methodName, value, options); }
     }
 
     public class Transform : Component, IEnumerable {
@@ -189,16 +169,12 @@ namespace UnityEngine {
         public Quaternion localRotation = Quaternion.identity;
 
         public Vector3 position { get { return m_Parent == null ? localPosition : m_Parent.position + localPosition; } set { localPosition = m_Parent == null ? value : value - m_Parent.position; } }
-        public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
         public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
         public Vector3 eulerAngles { get { return localEulerAngles; } set { localEulerAngles = value; } }
         public Transform parent { get { return m_Parent; } set { SetParent(value); } }
         public Transform root { get { return m_Parent == null ? this : m_Parent.root; } }
         public int childCount { get { return m_Children.Count; } }
         public Transform GetChild(int index) { return m_Children[index]; }
-        public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
-        public void SetAsLastSibling() { if (m_Parent != null) { m_Parent.m_Children.Remove(this); m_Parent.m_Children.Add(this); } }
-        public void SetAsFirstSibling() { if (m_Parent != null) { m_Parent.m_Children.Remove(this); m_Parent.m_Children.Insert(0, this); } }
         public IEnumerator GetEnumerator() { return m_Children.ToList().GetEnumerator(); }
         public void Rotate(Vector3 eulers) { localEulerAngles += eulers; }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
@@ -261,25 +237,14 @@ namespace UnityEngine {
             co.m_Method = methodName;
             return co;
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) { routine.m_Done = true; } }
-        public void StopCoroutine(IEnumerator routine) { Engine.s_Coroutines.Where(c => c.m_Routine == routine).ToList().ForEach(c => c.m_Done = true); }
-        public void StopCoroutine(string methodName) { Engine.s_Coroutines.Where(c => c.m_Owner == this && c.m_Method == methodName).ToList().ForEach(c => c.m_Done = true); }
-        public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 
         public void Invoke(string methodName, float time) { Engine.s_Invokes.Add(new Engine.Invocation { m_Owner = this, m_Method = methodName, m_Time = Time.time + time, m_Repeat = -1 }); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.s_Invokes.Add(new Engine.Invocation { m_Owner = this, m_Method = methodName, m_Time = Time.time + time, m_Repeat = repeatRate }); }
-        public void CancelInvoke() { Engine.s_Invokes.RemoveAll(i => i.m_Owner == this); }
-        public void CancelInvoke(string methodName) { Engine.s_Invokes.RemoveAll(i => i.m_Owner == this && i.m_Method == methodName); }
-        public bool IsInvoking(string methodName) { return Engine.s_Invokes.Any(i => i.m_Owner == this && i.m_Method == methodName); }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field)] public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
     [AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { internal Type m_Type; public RequireComponent(Type type) { m_Type = type; } }
     [AttributeUsage(AttributeTargets.Class)] public class DisallowMultipleComponent : Attribute { }
 }

@@ -12,18 +12,16 @@ using Newtonsoft.Json.Serialization;
 
 namespace UnityEngine {
 
-    public enum KeyCode { None, Escape, Space, Return, Backspace }
+    public enum KeyCode { None, Escape, Space, Return }
     public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = LandscapeLeft }
-    public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
-    public enum SystemLanguage { ChineseSimplified, ChineseTraditional, Chinese, English, Unknown }
-    public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
-    public enum FullScreenMovieScalingMode { None, AspectFit, AspectFill, Fill }
+    public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp }
+    public enum SystemLanguage { ChineseSimplified, ChineseTraditional, English }
+    public enum FullScreenMovieControlMode { Full, Minimal, Hidden }
+    public enum FullScreenMovieScalingMode { None, AspectFit, Fill }
 
     public static class Debug {
         public static void Log(object message) { Engine.Output(message?.ToString()); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Log("Warning: " + message); }
-        public static void LogError(object message) { Log("Error: " + message); }
         public static void LogException(Exception e) { Log("Exception: " + e); }
     }
 
@@ -95,9 +93,6 @@ namespace UnityEngine {
         }
         public static int GetInt(string key, int defaultValue = 0) { return Load().TryGetValue(key, out object v) ? Convert.ToInt32(v) : defaultValue; }
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static string GetString(string key, string defaultValue = "") { return Load().TryGetValue(key, out object v) ? Convert.ToString(v) : defaultValue; }
-        public static void SetString(string key, string value) { Set(key, value); }
-        public static void Save() { }
     }
 
     public static class Resources {

@@ -12,7 +12,6 @@ namespace UnityEngine {
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
-        public enum Axis { Horizontal, Vertical }
 
         public Rect rect {
             get {
@@ -20,14 +19,6 @@ namespace UnityEngine {
                 float w = sizeDelta.x + (anchorMax.x - anchorMin.x) * p.width;
                 float h = sizeDelta.y + (anchorMax.y - anchorMin.y) * p.height;
                 return new Rect(-pivot.x * w, -pivot.y * h, w, h);
-            }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size) {
-            if (axis == Axis.Horizontal) {
-                sizeDelta.x = size;
-            } else {
-                sizeDelta.y = size;
             }
         }
     }
@@ -41,7 +32,6 @@ namespace UnityEngine.EventSystems {
 
     public class PointerEventData : BaseEventData {
         public Vector2 position;
-        public Vector2 pressPosition;
         public bool useDragThreshold = true;
     }
 }
@@ -50,7 +40,6 @@ namespace UnityEngine.UI {
 
     public class Graphic : UIBehaviour {
         public Color color = Color.white;
-        public bool raycastTarget = true;
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
     }
 
@@ -65,8 +54,6 @@ namespace UnityEngine.UI {
 
     public class Image : MaskableGraphic {
         public Sprite sprite;
-        public float fillAmount = 1;
-        public bool preserveAspect;
     }
 
     public class RawImage : MaskableGraphic {
@@ -88,28 +75,13 @@ namespace UnityEngine.UI {
     public class Toggle : Selectable {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
-        public ToggleGroup group;
         [SerializeField] private bool m_IsOn;
         public bool isOn {
             get { return m_IsOn; }
             set {
                 if (m_IsOn != value) {
                     m_IsOn = value;
-                    if (value && group != null) {
-                        group.NotifyToggleOn(this);
-                    }
                     onValueChanged.Invoke(value);
-                }
-            }
-        }
-    }
-
-    public class ToggleGroup : UIBehaviour {
-        public bool allowSwitchOff;
-        internal void NotifyToggleOn(Toggle on) {
-            foreach (Toggle t in FindObjectsOfType<Toggle>()) {
-                if (t != on && t.group == this) {
-                    t.isOn = false;
                 }
             }
         }
@@ -142,9 +114,7 @@ namespace UnityEngine.UI {
     }
 
     public class ScrollRect : UIBehaviour {
-        [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         public RectTransform content;
-        public ScrollRectEvent onValueChanged = new ScrollRectEvent();
         public float verticalNormalizedPosition { get; set; } = 1;
         public virtual void OnBeginDrag(PointerEventData eventData) { }
         public virtual void OnEndDrag(PointerEventData eventData) { }
@@ -164,8 +134,6 @@ namespace UnityEngine.UI {
 
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-
     public class GridLayoutGroup : LayoutGroup {
         public Vector2 cellSize = new Vector2(100, 100);
         public Vector2 spacing;
@@ -183,7 +151,5 @@ namespace UnityEngine {
 
     public class CanvasGroup : Component {
         public float alpha = 1;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 }

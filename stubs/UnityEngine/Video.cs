@@ -6,7 +6,7 @@ using System.IO;
 
 namespace UnityEngine.Video {
 
-    public enum VideoAspectRatio { NoScaling, FitVertically, FitHorizontally, FitInside, FitOutside, Stretch }
+    public enum VideoAspectRatio { NoScaling, FitVertically, FitHorizontally, FitInside, Stretch }
 
     public class VideoPlayer : MonoBehaviour {
         public VideoAspectRatio aspectRatio = VideoAspectRatio.FitHorizontally;

@@ -67,7 +67,6 @@ namespace UnityEngine {
         readonly List<(string name, byte[] data, string fileName, string mime)> m_Fields = new List<(string, byte[], string, string)>();
         readonly string m_Boundary = "----StickmenFormBoundary" + Guid.NewGuid().ToString("N");
 
-        public void AddField(string fieldName, string value) { m_Fields.Add((fieldName, Encoding.UTF8.GetBytes(value), null, null)); }
         public void AddBinaryData(string fieldName, byte[] contents, string fileName = "file.dat", string mimeType = "application/octet-stream") {
             m_Fields.Add((fieldName, contents ?? new byte[0], fileName, mimeType));
         }
@@ -153,7 +152,6 @@ namespace UnityEngine.Networking {
         public string method { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
-        public int timeout { get; set; }
 
         public static UnityWebRequest Get(string uri) {
             return new UnityWebRequest(uri, kHttpVerbGET) { downloadHandler = new DownloadHandlerBuffer() };
@@ -177,7 +175,6 @@ namespace UnityEngine.Networking {
             m_Task = HttpAnswer.Send(method, url, m_Headers, uploadHandler?.m_Data, type);
             return new AsyncOperation { m_Check = () => isDone };
         }
-        public AsyncOperation SendWebRequest() { return Send(); }
 
         public bool isDone {
             get {
@@ -192,11 +189,8 @@ namespace UnityEngine.Networking {
         }
         public bool isError { get { return isDone && m_Task.Result.error != null; } }
         public bool isNetworkError { get { return isError; } }
-        public bool isHttpError { get { return isDone && responseCode >= 400; } }
         public string error { get { return isDone ? m_Task.Result.error ?? (responseCode >= 400 ? "HTTP/1.1 " + responseCode : null) : null; } }
         public long responseCode { get { return isDone ? m_Task.Result.code : -1; } }
-        public string GetResponseHeader(string name) { return isDone && m_Task.Result.headers.TryGetValue(name, out string v) ? v : null; }
-        public Dictionary<string, string> GetResponseHeaders() { return isDone ? m_Task.Result.headers : null; }
         public void Dispose() { }
     }
 }

@@ -76,6 +76,7 @@ namespace Stickmen.Tests {
         [Fact]
         public void LoginSceneCreatesTheGlobalPrefabOnceAndStartsTheController() {
             Player.ServerUrl = "http://127.0.0.1:9/";
+            PlayerPrefs.SetInt("UserPermission", 1);
             Engine.SceneBuilder = Scenes.Build;
             Engine.LoadScene("Login");
             Engine.Frame();
@@ -84,7 +85,7 @@ namespace Stickmen.Tests {
             Assert.Single(UnityEngine.Object.FindObjectsOfType<StickmenNetwork>());
             Assert.Single(UnityEngine.Object.FindObjectsOfType<AchievementManager>());
             StickmenLoginController login = UnityEngine.Object.FindObjectOfType<StickmenLoginController>();
-            Assert.Equal(PlayerPrefs.GetInt("UserPermission", 0) == 1, login.m_ToggleUserPermission.isOn);
+            Assert.True(login.m_ToggleUserPermission.isOn);
             Assert.NotNull(StickmenNetwork.Instance.cookieCache);
         }
     }

@@ -3,7 +3,6 @@
 // of ../shared/DESIGN.md from standard input, one a line.
 using System;
 using System.Collections.Concurrent;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -105,20 +104,12 @@ namespace StickmenPlayer {
             }
         }
 
-        static IEnumerable<GameObject> Active() {
-            return Engine.Roots.SelectMany(Tree).Where(g => g.activeInHierarchy);
-        }
-
-        static IEnumerable<GameObject> Tree(GameObject go) {
-            return new[] { go }.Concat(go.transform.Cast<Transform>().SelectMany(t => Tree(t.gameObject)));
-        }
-
         /// <summary>The active object of that name; NAME#2 is the second in show's order.</summary>
         static GameObject Find(string name) {
             int hash = name.LastIndexOf('#');
             int index = hash > 0 ? int.Parse(name.Substring(hash + 1)) : 1;
             string n = hash > 0 ? name.Substring(0, hash) : name;
-            GameObject go = Active().Where(g => g.name == n).Skip(index - 1).FirstOrDefault();
+            GameObject go = Engine.ActiveObjects().Where(g => g.name == n).Skip(index - 1).FirstOrDefault();
             if (go == null) {
                 throw new ArgumentException("no active object " + name);
             }
@@ -131,7 +122,7 @@ namespace StickmenPlayer {
             if (n != null) {
                 Console.WriteLine("notification: " + n.Description);
             }
-            foreach (GameObject go in Active().Where(Drawn)) {
+            foreach (GameObject go in Engine.ActiveObjects().Where(Drawn)) {
                 foreach (Component c in go.GetComponents<Component>()) {
                     if (c is Text t && t.enabled) {
                         Console.WriteLine("  " + go.name + ": " + t.text);
@@ -167,7 +158,7 @@ namespace StickmenPlayer {
             int dot = target.LastIndexOf('.');
             string typeName = target.Substring(0, dot);
             string method = target.Substring(dot + 1);
-            Component c = Active().SelectMany(g => g.GetComponents<Component>())
+            Component c = Engine.ActiveObjects().SelectMany(g => g.GetComponents<Component>())
                 .FirstOrDefault(x => x.GetType().Name == typeName && (!(x is Behaviour b) || b.enabled));
             if (c == null) {
                 throw new ArgumentException("no active " + typeName);
@@ -195,7 +186,8 @@ namespace StickmenPlayer {
         /// <summary>A drag of the named slider to the value: pointer down, value, pointer up; or a pull
         /// of the named scroll list's content down by that many pixels, let go where it is.</summary>
         static void Drag(string name, float value) {
-            ScrollRect scroll = Find(name).GetComponent<ScrollRect>();
+            GameObject go = Find(name);
+            ScrollRect scroll = go.GetComponent<ScrollRect>();
             if (scroll != null) {
                 UnityEngine.EventSystems.PointerEventData e = new UnityEngine.EventSystems.PointerEventData();
                 scroll.OnBeginDrag(e);
@@ -205,7 +197,7 @@ namespace StickmenPlayer {
                 scroll.content.localPosition += new Vector3(0, value, 0);
                 return;
             }
-            Slider slider = Find(name).GetComponent<Slider>();
+            Slider slider = go.GetComponent<Slider>();
             slider.OnPointerDown(new UnityEngine.EventSystems.PointerEventData());
             slider.value = value;
             slider.OnPointerUp(new UnityEngine.EventSystems.PointerEventData());
@@ -223,7 +215,9 @@ namespace StickmenPlayer {
             if (n == null) {
                 throw new ArgumentException("no notification is shown");
             }
-            n.Press(button);
+            if (!n.Press(button)) {
+                throw new ArgumentException("the notification has no button " + button);
+            }
         }
     }
 }

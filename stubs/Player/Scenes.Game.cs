@@ -38,8 +38,7 @@ namespace StickmenPlayer {
             ui.targetImg.sprite = new Sprite { name = "thumbnail" };
             ui.correctDenote = Scene.Add<Image>("Found", ar);
             ui.findButton = Button("FindButton", ar, ui.setToARScanFindingStage).gameObject;
-            ui.scanCanvasPage = Scene.Add<Text>("ScanHint", ui).gameObject;
-            ui.scanCanvasPage.GetComponent<Text>().text = "请将相机对准目标";
+            ui.scanCanvasPage = Label("ScanHint", ui, "请将相机对准目标").gameObject;
 
             // the common question's page: the question and its answer rows in a scroll view
             Transform qa = Scene.Add<Transform>("QAPage", gameCanvas);

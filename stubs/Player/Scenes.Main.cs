@@ -65,8 +65,7 @@ namespace StickmenPlayer {
             entrance.m_LoadignGroup = Scene.Add<RectTransform>("EntranceLoading", entrance.m_CampaignEntraceGroup.transform).gameObject;
             entrance.m_LoadingProgress = Scene.Add<Slider>("EntranceProgress", entrance.m_LoadignGroup.transform);
             entrance.m_ProgressText = Scene.Add<Text>("EntranceProgressText", entrance.m_LoadignGroup.transform);
-            Text loading = Scene.Add<Text>("SceneLoadingText", entrance);
-            loading.text = "加载中…";
+            Text loading = Label("SceneLoadingText", entrance, "加载中…");
             entrance.m_LoadingText = loading.gameObject;
             loading.gameObject.SetActive(false);
             campaigns.m_CampaignEntrance = entrance;
@@ -84,8 +83,7 @@ namespace StickmenPlayer {
             Button("Options", canvas, options.constructLabel);
 
             UIClickBackToQuitConfirm quit = Scene.Add<UIClickBackToQuitConfirm>("BackToQuit", canvas);
-            Text hint = Scene.Add<Text>("QuitHint", quit);
-            hint.text = "再按一次退出";
+            Text hint = Label("QuitHint", quit, "再按一次退出");
             quit.m_UIHint = hint.rectTransform;
             hint.gameObject.SetActive(false);
             AppVersionInfo version = Scene.Add<AppVersionInfo>("AppVersion", canvas);

@@ -17,19 +17,6 @@ namespace StickmenPlayer {
     }
 
     public static partial class Scenes {
-        static Image Picture(string name, Component parent, string sprite, bool enabled = true) {
-            Image image = Scene.Add<Image>(name, parent);
-            image.sprite = new Sprite { name = sprite };
-            image.enabled = enabled;
-            return image;
-        }
-
-        static Text Label(string name, Component parent, string text) {
-            Text label = Scene.Add<Text>(name, parent);
-            label.text = text;
-            return label;
-        }
-
         static void PlantRecog() {
             Camera camera = Scene.Add<Camera>("ARCamera");
             camera.gameObject.AddComponent<VuforiaBehaviour>();

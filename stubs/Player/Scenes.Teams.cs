@@ -97,8 +97,7 @@ namespace StickmenPlayer {
             row.m_UsedTime = Scene.Add<Text>("UsedTime", row);
             row.m_CorrectCount = Scene.Add<Text>("Score", row);
             row.m_CupImage = Scene.Add<Image>("Cup", row);
-            row.m_NotInTeamNotify = Scene.Add<Text>("NotInTeam", row);
-            row.m_NotInTeamNotify.text = "未参加";
+            row.m_NotInTeamNotify = Label("NotInTeam", row, "未参加");
             row.m_NotInTeamNotify.enabled = false;
             row.m_GlodCup = new Sprite { name = "GoldCup" };
             row.m_SilverCup = new Sprite { name = "SilverCup" };

@@ -55,6 +55,19 @@ namespace StickmenPlayer {
             return button;
         }
 
+        static Image Picture(string name, Component parent, string sprite, bool enabled = true) {
+            Image image = Scene.Add<Image>(name, parent);
+            image.sprite = new Sprite { name = sprite };
+            image.enabled = enabled;
+            return image;
+        }
+
+        static Text Label(string name, Component parent, string text) {
+            Text label = Scene.Add<Text>(name, parent);
+            label.text = text;
+            return label;
+        }
+
         static void Login() {
             CreateGlobalInstances global = Scene.Add<CreateGlobalInstances>("CreateGlobalInstances");
             global.m_Prefab = Global();

@@ -161,7 +161,8 @@ namespace UnityEngine {
             }
         }
 
-        internal static IEnumerable<GameObject> ActiveObjects() {
+        /// <summary>The scene's active objects, in tree order.</summary>
+        public static IEnumerable<GameObject> ActiveObjects() {
             return s_Roots.ToList().SelectMany(Tree).Where(g => g.activeInHierarchy);
         }
 

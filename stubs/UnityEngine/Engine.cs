@@ -14,8 +14,6 @@ namespace UnityEngine {
 
     public sealed class Coroutine : YieldInstruction {
         internal MonoBehaviour m_Owner;
-        internal IEnumerator m_Routine;
-        internal string m_Method;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal object m_Wait;
         internal int m_Frame;
@@ -53,7 +51,6 @@ namespace UnityEngine {
             public MonoBehaviour m_Owner;
             public string m_Method;
             public float m_Time;
-            public float m_Repeat;
         }
 
         /// <summary>The player builds the named scene's objects here; unknown names are left empty.</summary>
@@ -99,11 +96,7 @@ namespace UnityEngine {
             }
             Broadcast("Update");
             foreach (Invocation inv in s_Invokes.Where(i => i.m_Time <= Time.time).ToList()) {
-                if (inv.m_Repeat < 0) {
-                    s_Invokes.Remove(inv);
-                } else {
-                    inv.m_Time += Mathf.Max(inv.m_Repeat, 0.001f);
-                }
+                s_Invokes.Remove(inv);
                 if (inv.m_Owner && inv.m_Owner.isActiveAndEnabled) {
                     Call(inv.m_Owner, inv.m_Method, null);
                 }
@@ -291,7 +284,7 @@ namespace UnityEngine {
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine) {
-            Coroutine co = new Coroutine { m_Owner = owner, m_Routine = routine };
+            Coroutine co = new Coroutine { m_Owner = owner };
             co.m_Stack.Push(routine);
             s_Coroutines.Add(co);
             Step(co);

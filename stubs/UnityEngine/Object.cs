@@ -232,13 +232,9 @@ namespace UnityEngine {
         public static void print(object message) { Debug.Log(message); }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-        public Coroutine StartCoroutine(string methodName, object value = null) {
-            Coroutine co = StartCoroutine((IEnumerator)Engine.Call(this, methodName, value));
-            co.m_Method = methodName;
-            return co;
-        }
+        public Coroutine StartCoroutine(string methodName, object value = null) { return StartCoroutine((IEnumerator)Engine.Call(this, methodName, value)); }
 
-        public void Invoke(string methodName, float time) { Engine.s_Invokes.Add(new Engine.Invocation { m_Owner = this, m_Method = methodName, m_Time = Time.time + time, m_Repeat = -1 }); }
+        public void Invoke(string methodName, float time) { Engine.s_Invokes.Add(new Engine.Invocation { m_Owner = this, m_Method = methodName, m_Time = Time.time + time }); }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }

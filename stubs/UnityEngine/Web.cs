@@ -95,10 +95,6 @@ namespace UnityEngine {
             this.url = url;
             m_Task = HttpAnswer.Send("GET", url, new Dictionary<string, string>(), null, null);
         }
-        public WWW(string url, WWWForm form) {
-            this.url = url;
-            m_Task = HttpAnswer.Send("POST", url, new Dictionary<string, string>(), form.data, form.contentType);
-        }
 
         public string url { get; private set; }
         public bool isDone { get { return m_Task.IsCompleted; } }

@@ -48,12 +48,12 @@ namespace StickmenPlayer {
                 s_Commands.CompleteAdding();
             }) { IsBackground = true }.Start();
             while (!Engine.QuitRequested) {
+                Frame();
                 if (s_Commands.TryTake(out string command)) {
                     Execute(command);
                 } else if (s_Commands.IsCompleted) {
                     break;
                 }
-                Frame();
             }
             return 0;
         }
@@ -79,6 +79,8 @@ namespace StickmenPlayer {
                     case "native": AndroidJavaObject.Answers[arg] = rest; break;
                     case "send": Find(arg).SendMessage(rest.Split(' ')[0], rest.Contains(' ') ? rest.Substring(rest.IndexOf(' ') + 1) : null); break;
                     case "wait": Wait(float.Parse(arg, CultureInfo.InvariantCulture)); break;
+                    case "pause": Engine.Pause(true); break;
+                    case "resume": Engine.Pause(false); break;
                     case "quit": Engine.QuitRequested = true; break;
                     default: Console.WriteLine("unknown command: " + words[0]); break;
                 }
@@ -87,10 +89,13 @@ namespace StickmenPlayer {
             }
         }
 
-        /// <summary>One frame, held to Application.targetFrameRate as the device's player does.</summary>
+        /// <summary>One frame, held to Application.targetFrameRate as the device's player does; none while
+        /// the host app has paused it.</summary>
         static void Frame() {
             float start = Time.realtimeSinceStartup;
-            Engine.Frame();
+            if (!Engine.Paused) {
+                Engine.Frame();
+            }
             int rest = (int)((1f / Application.targetFrameRate - (Time.realtimeSinceStartup - start)) * 1000);
             if (rest > 0) {
                 Thread.Sleep(rest);
@@ -123,15 +128,17 @@ namespace StickmenPlayer {
                 Console.WriteLine("notification: " + n.Description);
             }
             foreach (GameObject go in Engine.ActiveObjects().Where(Drawn)) {
+                Selectable s = go.GetComponent<Selectable>();
+                string off = s != null && !s.interactable ? " (not interactable)" : "";
                 foreach (Component c in go.GetComponents<Component>()) {
                     if (c is Text t && t.enabled) {
                         Console.WriteLine("  " + go.name + ": " + t.text);
                     } else if (c is InputField f) {
-                        Console.WriteLine("  " + go.name + " [" + f.text + "]");
+                        Console.WriteLine("  " + go.name + " [" + f.text + "]" + off);
                     } else if (c is Toggle tg) {
-                        Console.WriteLine("  " + go.name + " (" + (tg.isOn ? "on" : "off") + ")");
+                        Console.WriteLine("  " + go.name + " (" + (tg.isOn ? "on" : "off") + ")" + off);
                     } else if (c is Button) {
-                        Console.WriteLine("  " + go.name + " <button>");
+                        Console.WriteLine("  " + go.name + " <button>" + off);
                     } else if (c is Image img && img.enabled && img.sprite != null) {
                         Console.WriteLine("  " + go.name + " <image " + img.sprite.name + " " + ((RectTransform)go.transform).sizeDelta + ">");
                     } else if (c is RawImage raw && raw.enabled && raw.texture != null) {
@@ -174,7 +181,7 @@ namespace StickmenPlayer {
         }
 
         static void Click(string name) {
-            GameObject go = Find(name);
+            GameObject go = Interactable(name);
             Toggle toggle = go.GetComponent<Toggle>();
             if (toggle != null) {
                 toggle.isOn = !toggle.isOn;
@@ -204,10 +211,21 @@ namespace StickmenPlayer {
         }
 
         static void Type(string name, string text) {
-            InputField field = Find(name).GetComponent<InputField>();
+            InputField field = Interactable(name).GetComponent<InputField>();
             field.text = text;
             field.onValueChanged.Invoke(text);
             field.onEndEdit.Invoke(text);
+        }
+
+        /// <summary>The named object, unless its widget is not interactable: the engine's widgets take no
+        /// input then.</summary>
+        static GameObject Interactable(string name) {
+            GameObject go = Find(name);
+            Selectable s = go.GetComponent<Selectable>();
+            if (s != null && !s.interactable) {
+                throw new ArgumentException(name + " is not interactable");
+            }
+            return go;
         }
 
         static void Press(string button) {

@@ -59,6 +59,8 @@ namespace UnityEngine {
         public static Action<string> Output = Console.WriteLine;
         public static int FrameCount { get; private set; }
         public static bool QuitRequested { get; set; }
+        /// <summary>The host app is in front: the player runs no frames.</summary>
+        public static bool Paused { get; private set; }
         public static string SceneName { get { return s_Scene.name; } }
         public static IEnumerable<GameObject> Roots { get { return s_Roots.ToList(); } }
 
@@ -120,6 +122,17 @@ namespace UnityEngine {
             Input.EndFrame();
             if (s_PendingScene != null) {
                 DoLoadScene();
+            }
+        }
+
+        /// <summary>The host app comes to the front (true) or hands back (false), as OnApplicationPause tells.</summary>
+        public static void Pause(bool paused) {
+            Paused = paused;
+            Time.Hold(paused);
+            foreach (MonoBehaviour mb in Behaviours()) {
+                if (mb.m_Awoken && mb.isActiveAndEnabled && !mb.m_Destroyed) {
+                    Call(mb, "OnApplicationPause", paused);
+                }
             }
         }
 

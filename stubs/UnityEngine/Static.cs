@@ -31,8 +31,18 @@ namespace UnityEngine {
         public static float deltaTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
+        static float s_HeldSince = -1, s_Held;
+        /// <summary>While the host app holds the player, game time stands still.</summary>
+        internal static void Hold(bool held) {
+            if (held && s_HeldSince < 0) {
+                s_HeldSince = realtimeSinceStartup;
+            } else if (!held && s_HeldSince >= 0) {
+                s_Held += realtimeSinceStartup - s_HeldSince;
+                s_HeldSince = -1;
+            }
+        }
         internal static void Advance() {
-            float now = realtimeSinceStartup;
+            float now = realtimeSinceStartup - s_Held;
             deltaTime = now - time;
             time = now;
         }

@@ -23,6 +23,16 @@ namespace Stickmen.Tests {
         }
 
         [Fact]
+        public void AResumeWithNoSceneNamedByTheNativeAppGoesBackToMainSceneASecondLater() {
+            FakeServer server = FakeServer.Start();
+            string output = App.Run(server, App.NewData(), App.Login("student2", "pass2").Concat(new[] {
+                "click CampaignUnit(Clone)#2", "click EnterCampaign", "type CampaignCode 2222", "click CommitCode", "wait 3",
+                "tap UICampaignEntrance.enterCampaignScene", "wait 1", "pause", "wait 2", "resume", "wait 0.5", "show", "wait 1.5", "show" }).ToArray());
+            string[] scenes = output.Split('\n').Where(l => l.StartsWith("scene: ")).Select(l => l.Trim()).ToArray();
+            Assert.Equal(new[] { "scene: Entrance", "scene: MainScene" }, scenes);
+        }
+
+        [Fact]
         public void TheTeacherStartsAndStopsTheCaptureBall() {
             FakeServer server = FakeServer.Start();
             string output = App.Run(server, App.NewData(), App.Login("teacher1", "teach1").Concat(new[] {

@@ -28,6 +28,17 @@ namespace Stickmen.Tests {
         }
 
         [Fact]
+        public void ARunningCampaignLocksTheCaptainsDismiss() {
+            FakeServer server = FakeServer.Start();
+            // student2 is the captain of the Red Team in the running team hunt
+            string output = Run(server, "student2", "pass2", "show", "click TeamOperation", "wait 1");
+            Assert.Contains("TeamOperation <button> (not interactable)", output);
+            Assert.Contains("command failed: TeamOperation is not interactable", output);
+            Assert.DoesNotContain("/leave", output);
+            Assert.NotNull(server.State.Team(100));
+        }
+
+        [Fact]
         public void CreateFormRefusesNoNameZeroLimitAndShortPassword() {
             FakeServer server = FakeServer.Start();
             string output = Run(server, "student1", "pass1", "click CreateTeam", "click CreateTeamOk", "type NewTeamName Tigers", "type MaxMember 0",

@@ -138,6 +138,7 @@ public class LoginResult
         m_SchoolId = 0;
         m_IsStudent = false;
         m_IsTeacher = false;
+        m_otherPermission = false;
         m_Number = string.Empty;
         m_Email = string.Empty;
         m_Nickname = string.Empty;

@@ -623,8 +623,8 @@ public class StickmenNetwork : MonoBehaviour {
                 strFileName = strFileName.Substring(0, extDot);
             }
 
-            strFolder = strFolder.GetHashCode().ToString("X");
-            strFileName = strFileName.GetHashCode().ToString("X");
+            strFolder = GetStableHashCode(strFolder).ToString("X");
+            strFileName = GetStableHashCode(strFileName).ToString("X");
             if (strExt == string.Empty)
             {
                 localPath = Application.persistentDataPath + "/" + strFolder + "/" + strFileName;
@@ -639,6 +639,17 @@ public class StickmenNetwork : MonoBehaviour {
             localPath = Application.persistentDataPath + "/" + path;
         }
         return localPath;
+    }
+
+    // FNV-1a: the same in every run, so the local names stay the same after a restart.
+    private static int GetStableHashCode(string str)
+    {
+        uint hash = 2166136261;
+        foreach (char c in str)
+        {
+            hash = (hash ^ c) * 16777619;
+        }
+        return (int)hash;
     }
 
     public static string GetLocalCampaignPath(StickmenCampaign cpn, string path)
@@ -663,8 +674,8 @@ public class StickmenNetwork : MonoBehaviour {
                 strFileName = strFileName.Substring(0, extDot);
             }
 
-            strFolder = strFolder.GetHashCode().ToString("X");
-            strFileName = strFileName.GetHashCode().ToString("X");
+            strFolder = GetStableHashCode(strFolder).ToString("X");
+            strFileName = GetStableHashCode(strFileName).ToString("X");
             if (strExt == string.Empty)
             {
                 localPath = cpn.getLocalDataFolder() + "/" + strFolder + "/" + strFileName;

@@ -15,5 +15,15 @@ namespace Stickmen.Tests {
             Assert.True(File.Exists(Path.Combine(data, "cookie")));
             Assert.Contains(Directory.GetFiles(data, "*.xml", SearchOption.AllDirectories), f => File.ReadAllText(f).Contains("ImageTarget"));
         }
+
+        [Fact]
+        public void AStudentLoggingInAfterAnOtherPermissionUserLoggedOutGetsTheStudentScene() {
+            FakeServer server = FakeServer.Start();
+            string output = App.Run(server, App.NewData(), App.Login("student3", "pass3").Concat(new[] {
+                "show", "click Options", "click OptionLabel(Clone)#2", "press OkButton", "wait 2",
+                "type UserName student2", "type Password pass2", "tap StickmenLoginController.OnLogin", "wait 7", "show" }).ToArray());
+            string[] scenes = output.Split('\n').Where(l => l.StartsWith("scene: ")).Select(l => l.Trim()).ToArray();
+            Assert.Equal(new[] { "scene: MainScene", "scene: StudentMain" }, scenes);
+        }
     }
 }

@@ -24,6 +24,17 @@ namespace Stickmen.Tests {
         }
 
         [Fact]
+        public void ADownloadedVideoPlaysAfterARestartWithItsFilesFoundAgain() {
+            FakeServer server = FakeServer.Start();
+            string data = App.NewData();
+            App.Run(server, data, App.Login("student2", "pass2").Concat(new[] { "tap UIMainPageNavigation.navToARScan", "wait 2", "scan ar_gate", "wait 3" }).ToArray());
+            string output = App.Run(server, data, new[] { "wait 6" }.Concat(OfflineVideos).Concat(new[] { "click Preview#1", "wait 2", "show" }).ToArray());
+            Assert.DoesNotContain("Net: Downloading", output);
+            Assert.Contains("Preview <image file:", output);
+            Assert.Contains("TotalTime: 00:08", output.Substring(output.LastIndexOf("scene: Video_List_View")));
+        }
+
+        [Fact]
         public void DeletingAVideoRemovesItAndItsThumbnail() {
             string data = App.NewData();
             string output = App.Run(FakeServer.Start(), data, App.Login("student3", "pass3").Concat(new[] {

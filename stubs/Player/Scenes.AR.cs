@@ -1,19 +1,12 @@
 // Stand-in for the AR_SCAN and Video_List_View scenes: the AR page with its video prefab, comments and
 // quit page, the offline video list (shared by both) and the full-screen video player.
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.Video;
 using Vuforia;
 
 namespace StickmenPlayer {
-
-    /// <summary>The AR video prefab's receiver of SendMessageTrackableEventHandler's broadcast (no script
-    /// of the project's takes it): the video object is active while its picture is tracked.</summary>
-    public class TrackingSwitch : MonoBehaviour {
-        public GameObject m_Target;
-        void OnTrackingFound() { m_Target.SetActive(true); }
-        void OnTrackingLost() { m_Target.SetActive(false); }
-    }
 
     public static partial class Scenes {
         static void ARScan() {
@@ -65,7 +58,9 @@ namespace StickmenPlayer {
         static GameObject ARVideo(GameObject barrage) {
             VideoNameBehaviour mount = Scene.Prefab<VideoNameBehaviour>("ARVideo");
             NetworkVideoPlaybackBehaviour video = Scene.Add<NetworkVideoPlaybackBehaviour>("Video", mount);
-            mount.gameObject.AddComponent<TrackingSwitch>().m_Target = video.gameObject;
+            TrackingEventReceiver tracking = mount.gameObject.AddComponent<TrackingEventReceiver>();
+            tracking.m_OnTrackingFound.AddPersistentListener((UnityAction<bool>)video.gameObject.SetActive, true);
+            tracking.m_OnTrackingLost.AddPersistentListener((UnityAction<bool>)video.gameObject.SetActive, false);
             mount.m_VideoPlayback = video;
             video.gameObject.AddComponent<MeshRenderer>();
             video.m_AutoPlay = true;

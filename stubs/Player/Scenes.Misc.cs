@@ -8,14 +8,6 @@ using Vuforia;
 
 namespace StickmenPlayer {
 
-    /// <summary>A void call the inspector wires where no script of the project's takes it: on an event
-    /// with an argument (InputField.onEndEdit) or on the broadcast OnTrackingFound.</summary>
-    public class InspectorCall : MonoBehaviour {
-        public UnityEvent m_Call = new UnityEvent();
-        public void Invoke(string arg) { m_Call.Invoke(); }
-        void OnTrackingFound() { m_Call.Invoke(); }
-    }
-
     public static partial class Scenes {
         static void PlantRecog() {
             Camera camera = Scene.Add<Camera>("ARCamera");
@@ -61,7 +53,7 @@ namespace StickmenPlayer {
             ImageTargetBehaviour target = Scene.Add<ImageTargetBehaviour>("ImageTarget");
             Scene.Set(target, "m_TrackableName", "picfind_painting");
             target.gameObject.AddComponent<SendMessageTrackableEventHandler>();
-            Scene.Add<InspectorCall>("OnFound", target).m_Call.AddListener(game.onTargetFind);
+            Scene.Add<TrackingEventReceiver>("OnFound", target).m_OnTrackingFound.AddListener(game.onTargetFind);
             BackToNative back = Scene.Add<BackToNative>("Back", game);
             back.backToMainMenu = true;
             back.gameObject.AddComponent<Button>().onClick.AddListener(back.SwitchToNativeUI);
@@ -109,9 +101,7 @@ namespace StickmenPlayer {
             UIEditLabel row = Scene.Prefab<UIEditLabel>("ProfileRow");
             row.m_Title = Scene.Add<Text>("RowTitle", row);
             row.m_ContentText = Scene.Add<InputField>("RowContent", row);
-            InspectorCall endEdit = row.m_ContentText.gameObject.AddComponent<InspectorCall>();
-            endEdit.m_Call.AddListener(row.onContentEditFinished);
-            row.m_ContentText.onEndEdit.AddListener(endEdit.Invoke);
+            row.m_ContentText.onEndEdit.AddPersistentListener((UnityAction)row.onContentEditFinished);
             row.m_ContentImage = Picture("RowImage", row, "portrait_frame");
             row.m_ContentImage.gameObject.AddComponent<Button>().onClick.AddListener(row.onClickContentImage);
             row.m_EditDenote = Picture("RowEditable", row, "pencil");

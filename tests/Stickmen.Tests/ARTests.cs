@@ -14,14 +14,16 @@ namespace Stickmen.Tests {
         public void ScanningAPictureDownloadsAndPlaysItsVideoWithItsComments() {
             FakeServer server = FakeServer.Start();
             string data = App.NewData();
-            string output = App.Run(server, data, ScanGate("wait 3", "show"));
-            string shown = output.Substring(output.LastIndexOf("scene: AR_SCAN"));
+            string output = App.Run(server, data, ScanGate("wait 3", "show", "scan ar_library", "wait 3", "show"));
+            string[] shows = output.Split("scene: AR_SCAN");
+            string shown = shows[1];
+            Assert.DoesNotContain("Nice gate!", shows[2]); // the gate's video goes off with its picture
             Assert.Contains("VideoPlayer ready.", output);
             Assert.Contains("Barrage(Clone): Nice gate!", shown);
             Assert.Contains("Barrage(Clone): Built in 1920.", shown);
             Assert.DoesNotContain("VideoIcon", shown);
-            Assert.Single(Directory.GetFiles(data, "*.mp4", SearchOption.AllDirectories));
-            Assert.Single(Directory.GetFiles(data, "*.jpg", SearchOption.AllDirectories));
+            Assert.Equal(2, Directory.GetFiles(data, "*.mp4", SearchOption.AllDirectories).Length);
+            Assert.Equal(2, Directory.GetFiles(data, "*.jpg", SearchOption.AllDirectories).Length);
             Assert.Contains("video/gate.mp4", File.ReadAllText(Path.Combine(data, "video_thumb.txt")));
         }
 

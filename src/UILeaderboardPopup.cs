@@ -80,6 +80,7 @@ public class UIRankUnit : UIInScrollListUnit
             m_RankText.enabled = false;
             m_UsedTime.enabled = false;
             m_CorrectCount.enabled = false;
+            m_CupImage.enabled = false;
             if (m_NotInTeamNotify != null)
             {
                 m_NotInTeamNotify.enabled = true;

@@ -27,6 +27,16 @@ namespace Stickmen.Tests {
         }
 
         [Fact]
+        public void AUserWithNoEntryGetsANotTakenPartRowWithoutTheCupOfTheBoardBefore() {
+            FakeServer server = FakeServer.Start();
+            string output = App.Run(server, App.NewData(), App.Login("student2", "pass2").Concat(Open)
+                .Concat(new[] { "click ExitLeaderboard", "click DetailBack", "click CampaignUnit(Clone)#3", "click DetailLeaderboard", "wait 3", "show" }).ToArray());
+            string board = output.Substring(output.LastIndexOf("DetailName: Capture the ball"));
+            Assert.Contains("RankName: Bob\n  NotInTeam: 未参加", board);
+            Assert.DoesNotContain("Cup <image", board);
+        }
+
+        [Fact]
         public void ShareWritesTheClippedAreaAsPngAndHandsItsPathToTheNativeApp() {
             FakeServer server = FakeServer.Start();
             string data = App.NewData();

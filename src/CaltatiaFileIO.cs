@@ -43,7 +43,7 @@ public class CaltatiaFileIO
     {
         // Layout written by saveEncrypedData: 8-byte MAGIC_NUM, 1 version byte, 4-byte length,
         // then the UTF-8 bytes of the encrypted string. BitConverter uses machine byte order.
-        FileStream fs = File.Open(filePath, FileMode.Open, FileAccess.Read);
+        using FileStream fs = File.Open(filePath, FileMode.Open, FileAccess.Read);
         byte[] buffer = new byte[8];
         fs.Read(buffer, 0, buffer.Length);
         long magicNum = BitConverter.ToInt64(buffer, 0);
@@ -115,7 +115,7 @@ public class CaltatiaFileIO
     protected static bool saveEncrypedData(string filePath, string data)
     {
         // FileMode.Create truncates an existing file.
-        FileStream fs = File.Open(filePath, FileMode.Create, FileAccess.Write);
+        using FileStream fs = File.Open(filePath, FileMode.Create, FileAccess.Write);
         //encry flag
         byte[] magNum = BitConverter.GetBytes(MAGIC_NUM);
         fs.Write(magNum, 0, magNum.Length);

@@ -204,9 +204,8 @@ public class GameQuestionSet : IComparable<GameQuestionSet>
 	{
 		CaptureBallCheckState state = CaptureBallCheckState.Unknown;
 		JsonData jsData = JsonMapper.ToObject (jsContent);
-		if (jsData != null) 
+		if (jsData != null && jsData["code"] != null) 
 		{
-			// Reads "code" directly, without the null check used elsewhere.
 			state = ( CaptureBallCheckState )jsData["code"].ValueAsInt();
 		}
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using LitJson;
 using UnityEngine;
@@ -248,9 +249,10 @@ public class CampaignDataSet
                     File.Delete(filePath);
                 }
 
-                FileStream stream = File.Create(filePath);
-                bf.Serialize(stream, this.questionList);
-                stream.Close();
+                using (FileStream stream = File.Create(filePath))
+                {
+                    bf.Serialize(stream, this.questionList);
+                }
 
                 return;
             }
@@ -407,9 +409,10 @@ public class CampaignDataSet
                 File.Delete(filePath);
             }
 
-            FileStream stream = File.Create(filePath);
-            bf.Serialize(stream, this.campaignsList);
-            stream.Close();
+            using (FileStream stream = File.Create(filePath))
+            {
+                bf.Serialize(stream, this.campaignsList);
+            }
         }
         catch (Exception e)
         {
@@ -1076,6 +1079,15 @@ public class CampaignTeam : CampaignPaticipantUnit
         this.hasCodeForJoin = pwd;
         this.teamName = fName;
         this._memberIDList.Add(captainID, captainID);
+    }
+
+    /// <summary>
+    /// _memberList is not in the cache file: a loaded team starts with it empty.
+    /// </summary>
+    [OnDeserialized]
+    private void onDeserialized(StreamingContext context)
+    {
+        this._memberList = new List<UserDataInfo>();
     }
 
     #region 數據版本自由度控制

@@ -36,9 +36,8 @@ public static class SolvatiaServerTimeUtils
 
 	public static long ConvertToUnixFormatTimeStamp (this DateTime t)
 	{
-		// Measured from local midnight on 1 Jan 1970, so the result depends on the device's time
-		// zone.
-		return (long)(t - UnixSartTime).TotalSeconds;
+		// Both times are taken to UTC first, so a daylight-saving offset at t counts.
+		return (long)(t.ToUniversalTime () - UnixSartTime.ToUniversalTime ()).TotalSeconds;
 	}
 
 	public static DateTime FromServerTimeString (string timeString)

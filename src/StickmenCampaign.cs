@@ -337,11 +337,10 @@ public class StickmenCampaign : System.IComparable<StickmenCampaign>
     public void parseParticipantsData(string contentData, bool fullPaticipantsData = false)
     {
         JsonData content = JsonMapper.ToObject(contentData);
-        // A null parse result passes this check and then fails at ValueAsArray below; only a
-        // non-array object is rejected with a warning.
-        if (content != null && !content.IsArray)
+        // A null parse result or a non-array is rejected with a warning.
+        if (content == null || !content.IsArray)
         {
-            Debug.LogWarning("Cannot parse Json Participant Data: " + content.ToString());
+            Debug.LogWarning("Cannot parse Json Participant Data: " + contentData);
             return;
         }
         HashSet<int> IDs = new HashSet<int>();
@@ -421,9 +420,9 @@ public class StickmenCampaign : System.IComparable<StickmenCampaign>
     public void parseParticipantsMarks(string contentData)
     {
         JsonData content = JsonMapper.ToObject(contentData);
-        if (content != null && !content.IsArray)
+        if (content == null || !content.IsArray)
         {
-            Debug.LogWarning("Cannot parse Json Participant Data: " + content.ToString());
+            Debug.LogWarning("Cannot parse Json Participant Data: " + contentData);
             return;
         }
         IList<JsonData> results = content.ValueAsArray();
@@ -583,12 +582,12 @@ public class StickmenCampaign : System.IComparable<StickmenCampaign>
         root[SolvatiaLocalJsonKey.Campaign.REMAIN_TIME_STAMP] = SolvatiaServerTimeUtils.ConvertToUnixFormatTimeStamp(timeStampOfStartCountingTimeLeft);
 
         // The capture bound is parsed back from the text kept during ParseFromData; if the
-        // campaign had no bounding data that text is null.
+        // campaign had no bounding data that text is null and the bound is written as null.
         if (questNodeType == QuestNodeType.DM_Capture)
         {
             JsonData dmGameContent = new JsonData();
 
-            dmGameContent[SolvatiaLocalJsonKey.Campaign.CAPTURE_BOUND] = JsonMapper.ToObject(boundingPloygonContent);
+            dmGameContent[SolvatiaLocalJsonKey.Campaign.CAPTURE_BOUND] = boundingPloygonContent != null ? JsonMapper.ToObject(boundingPloygonContent) : null;
             root[SolvatiaLocalJsonKey.Campaign.DM_GAME] = dmGameContent;
         }
 

@@ -211,7 +211,7 @@ public class StickmenNetwork : MonoBehaviour {
 
     public void CheckStepCounts()
     {
-        if (loginResult == null)
+        if (userDataManager == null)
         {
             return;
         }
@@ -339,7 +339,10 @@ public class StickmenNetwork : MonoBehaviour {
     {
         GlobalSettings.AutoLogin = false;
         m_LoginResult.Clear();
-        m_UserInfoManager.onUserLogOut();
+        if (m_UserInfoManager != null)
+        {
+            m_UserInfoManager.onUserLogOut();
+        }
 
         //data clear
         m_SchoolInfo.Clear();
@@ -544,7 +547,7 @@ public class StickmenNetwork : MonoBehaviour {
 	{
 		StartCoroutine( RequestSendBarrage(scanId, text, delegate (UnityWebRequest request) {
             
-            if (callback != null)
+            if (callback != null && IsRequestSucceed(request))
 			{
 				callback();
 			}
@@ -735,7 +738,7 @@ public class StickmenNetwork : MonoBehaviour {
     IEnumerator RequestLoginTransferServer(string username, string password, NetworkCallback callback)
     {
         string url = "api/users/login";
-        string data = "{\"type\":\"POST\",\"api\":\""+ url+"\",\"data\":{\"username\":\"" + username + "\",\"password\":\"" + password + "\"}}";
+        string data = "{\"type\":\"POST\",\"api\":\""+ url+"\",\"data\":{\"username\":" + JsonMapper.ToJson(username) + ",\"password\":" + JsonMapper.ToJson(password) + "}}";
 
         UnityWebRequest request = CreatePostRequest(m_TransferServer, data);
         yield return request.Send();
@@ -751,7 +754,7 @@ public class StickmenNetwork : MonoBehaviour {
         string data = string.Empty;
         HttpWebRequest request = null;
         string url = m_LogicServer + "api/users/login";
-        data = "{\"username\":\"" + username + "\",\"password\":\"" + password + "\"}";
+        data = "{\"username\":" + JsonMapper.ToJson(username) + ",\"password\":" + JsonMapper.ToJson(password) + "}";
 
         request = WebRequest.Create(url) as HttpWebRequest;
         request.Method = "POST";
@@ -768,9 +771,21 @@ public class StickmenNetwork : MonoBehaviour {
         request.BeginGetRequestStream(new AsyncCallback((IAsyncResult asyncResult) =>
         {
             HttpWebRequest oWebRequest = asyncResult.AsyncState as HttpWebRequest;
-            handleHttpRequest(oWebRequest, data);
-            // 设置set()为green
-            asyncDone.Set();
+            try
+            {
+                handleHttpRequest(oWebRequest, data);
+                // The reply is waited for here, off the main thread; the GetResponse calls below
+                // then return it, or throw its error again.
+                oWebRequest.GetResponse();
+            }
+            catch (WebException)
+            {
+            }
+            finally
+            {
+                // 设置set()为green
+                asyncDone.Set();
+            }
         }), request);
 
         while (!asyncDone.WaitOne(0, false))
@@ -1698,6 +1713,10 @@ public class StickmenNetwork : MonoBehaviour {
                 {
                     OnGetCampaignPaticipantsInfo(cpn, cb);
                 }
+                else if (cb != null)
+                {
+                    cb(RequestResult.Error);
+                }
             }
             else
             {
@@ -2208,13 +2227,13 @@ public class StickmenNetwork : MonoBehaviour {
 
         if (USE_TRANSFER_SERVER)
         {
-            string data = "{\"type\":\"POST\",\"api\":\"api/ar/" + scanId + "/comment\",\"data\":{\"text\":\"" + text + "\",\"custom\":{}},\"session_id\":\"" + m_LoginResult.sessionId + "\",\"csrf_token\":\"" + m_LoginResult.csrftoken + "\"}";
+            string data = "{\"type\":\"POST\",\"api\":\"api/ar/" + scanId + "/comment\",\"data\":{\"text\":" + JsonMapper.ToJson(text) + ",\"custom\":{}},\"session_id\":\"" + m_LoginResult.sessionId + "\",\"csrf_token\":\"" + m_LoginResult.csrftoken + "\"}";
             request = CreatePostRequest(m_TransferServer, data);
         }
         else
         {
             string url = m_LogicServer + "api/ar/" + scanId + "/comment";
-            string data = "{\"text\":\"" + text + "\",\"custom\":{}}";
+            string data = "{\"text\":" + JsonMapper.ToJson(text) + ",\"custom\":{}}";
             request = CreatePostRequest(url, data);
         }
 		//--------------------------------------------------------------------

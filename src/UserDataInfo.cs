@@ -255,7 +255,8 @@ public class UserDataInfo : UIInScrollListUnitDataInterface
 
     /// <summary>
     /// Content stamped older than lastUpdatedTime is ignored and returns false, while an equal time
-    /// is applied. Only string fields are taken, and the event fires even when nothing changed.
+    /// is applied; an applied stamp becomes lastUpdatedTime. Only string fields are taken, and the
+    /// event fires even when nothing changed.
     /// </summary>
     public bool updateContent(JsonData content)
     {   
@@ -267,6 +268,7 @@ public class UserDataInfo : UIInScrollListUnitDataInterface
             {
                 return false;
             }
+            lastUpdatedTime = date;
         }
 
         JsonData friendlyNameJson = content["nickname"];

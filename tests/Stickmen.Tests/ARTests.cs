@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using StickmenServer;
 using Xunit;
 
@@ -31,11 +33,24 @@ namespace Stickmen.Tests {
         public void SendingACommentPostsItAndAnEmptyOneIsRefused() {
             FakeServer server = FakeServer.Start();
             string output = App.Run(server, App.NewData(), ScanGate("wait 0.5", "tap StickmenGameController.OnSendBarrage", "show",
-                "type CommentInput Lovely gate", "tap StickmenGameController.OnSendBarrage", "wait 1", "show"));
+                "type CommentInput Lovely \"gate\" \\o/", "tap StickmenGameController.OnSendBarrage", "wait 1", "show"));
             int second = output.LastIndexOf("scene: AR_SCAN");
             Assert.Contains("CommentHint: 评论内容不能为空", output.Substring(0, second));
             Assert.Contains("CommentHint: 评论发送成功", output.Substring(second));
-            Assert.Contains(server.State.Comments, c => c.ArId == 1 && c.Uid == 1 && c.Text == "Lovely gate");
+            Assert.Contains(server.State.Comments, c => c.ArId == 1 && c.Uid == 1 && c.Text == "Lovely \"gate\" \\o/");
+        }
+
+        [Fact]
+        public void ACommentThatDoesNotReachTheServerIsNotShownAsSent() {
+            FakeServer server = FakeServer.Start();
+            StringWriter log = new StringWriter();
+            server.Log = TextWriter.Synchronized(log);
+            Task<string> run = Task.Run(() => App.Run(server, App.NewData(), ScanGate("wait 5", "type CommentInput Lovely gate", "tap StickmenGameController.OnSendBarrage", "wait 1", "show")));
+            Assert.True(SpinWait.SpinUntil(() => log.ToString().Contains("GET /api/ar/1/comment"), 60000));
+            server.Stop();
+            string shown = run.Result.Substring(run.Result.LastIndexOf("scene: AR_SCAN"));
+            Assert.DoesNotContain("评论发送成功", shown);
+            Assert.Contains("CommentInput [Lovely gate]", shown);
         }
     }
 }

@@ -20,11 +20,19 @@ namespace Stickmen.Tests {
         }
 
         public static string Run(FakeServer server, string data, params string[] commands) {
+            return Run(null, server, data, commands);
+        }
+
+        /// <summary>As Run, on a device in the time zone named by zone (TZ) when it is given.</summary>
+        public static string Run(string zone, FakeServer server, string data, params string[] commands) {
             ProcessStartInfo start = new ProcessStartInfo("dotnet") {
                 RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
             };
             foreach (string a in new[] { Path.Combine(AppContext.BaseDirectory, "Player.dll"), "--server", server.BaseUrl, "--data", data }) {
                 start.ArgumentList.Add(a);
+            }
+            if (zone != null) {
+                start.Environment["TZ"] = zone;
             }
             using (Process p = Process.Start(start)) {
                 p.StandardInput.Write(string.Join("\n", commands) + "\nquit\n");

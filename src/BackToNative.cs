@@ -57,7 +57,7 @@ public class BackToNative : MonoBehaviour {
         }
     }
 
-	void FixedUpdate () {
+	void Update () {
 		if (Input.GetKeyDown(KeyCode.Escape)) {
             //如果当前应该由视频播放响应BACK事件，则游戏管理器忽略这里的事件。
             if (GlobalVideoPlayerHelper.IsInUnityVideoPlaying) {

@@ -275,8 +275,9 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
                     }
                 }, null);
             }
-            else if (mVideoWww.isDone)
+            else if (mVideoWww.isDone && mVideoPlayer != null)
             {
+                // A failed download made no player, so there is nothing to initialise.
                 mDownloadFinished = true;
             }
         }
@@ -518,6 +519,7 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
 
             Debug.Log("Could not load video '" + mLocalPath + "' for media type " + mMediaType);
             HandleStateChange(VideoPlayerHelper.MediaState.ERROR);
+            mCurrentState = VideoPlayerHelper.MediaState.ERROR;
         }
     }
 
@@ -534,6 +536,10 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
             Debug.Log("Cannot prepare video, as the player is in error state.");
 
             HandleStateChange(VideoPlayerHelper.MediaState.ERROR);
+            mCurrentState = VideoPlayerHelper.MediaState.ERROR;
+            // mInitInProgess stays true, as when InitVideoPlayer fails, so OnRenderObject does
+            // not initialise again until OnDisable clears it.
+            yield break;
         }
         else
         {
@@ -600,7 +606,7 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
             mIsInited = true;
         }
 
-        // Cleared on both the error and success paths, so a later re-initialisation is possible.
+        // Cleared once the player is ready, so a later re-initialisation is possible.
         mInitInProgess = false;
         yield return new WaitForEndOfFrame();
     }
@@ -716,6 +722,12 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
         int texture_h = mVideoPlayer.GetVideoHeight();
 
         Debug.Log("InitVideoTexture with size: " + texture_w + " x " + texture_h);
+
+        // The texture of an earlier initialisation (before OnDisable or a pause) is freed first.
+        if (mVideoTexture != null)
+        {
+            Destroy(mVideoTexture);
+        }
 
         if (isOpenGLRendering)
         {

@@ -17,9 +17,9 @@ public class NetworkVideoPlayer : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
-		// Any touch counts every frame it is held, so a held finger toggles pause and play
-		// repeatedly.
-		if(Input.GetKeyDown(KeyCode.Space) || Input.touchCount > 0)
+		// A touch counts only in the frame it begins, so a held finger toggles pause and play
+		// once.
+		if(Input.GetKeyDown(KeyCode.Space) || (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began))
 		{
 			// An empty url means nothing has been fetched yet; once set, taps only toggle
 			// playback.

@@ -106,7 +106,7 @@ public class StickmenGameController : MonoBehaviour {
         CameraDevice.Instance.Stop();
     }
 
-    void FixedUpdate() {
+    void Update() {
         // detect whether to return to main main page
         if (Input.GetKeyDown(KeyCode.Escape)) // back button pressed
         {
@@ -126,8 +126,8 @@ public class StickmenGameController : MonoBehaviour {
             }
         }
 
-        // Runs every tick but does its work once; it waits until the state manager actually
-        // reports trackables from the loaded dataset.
+        // Runs every frame but does its work once, and again after the dataset loads; it waits
+        // until the state manager actually reports trackables.
         ConfigTrackable();
 
         IEnumerable<TrackableBehaviour> activeTrackables = TrackerManager.Instance.GetStateManager().GetActiveTrackableBehaviours();
@@ -145,9 +145,9 @@ public class StickmenGameController : MonoBehaviour {
 
         if(m_IsBarrageInHighLight)
         {
-            // Counts down with the fixed step because this runs in FixedUpdate; when it expires
-            // the comment area dims to half opacity.
-            m_TimeRemainInHightLight -= Time.fixedDeltaTime;
+            // Counts down with the frame time because this runs in Update; when it expires the
+            // comment area dims to half opacity.
+            m_TimeRemainInHightLight -= Time.deltaTime;
             if(m_TimeRemainInHightLight < 0)
             {
                 m_BarrageCanvas.alpha = 0.5f;
@@ -210,7 +210,7 @@ public class StickmenGameController : MonoBehaviour {
 
     /// <summary>
     /// Shows the comment area at full opacity for m_BarrageHightlightLastingTime seconds before
-    /// FixedUpdate dims it again.
+    /// Update dims it again.
     /// </summary>
     public void setBarrageLastingHighlight()
     {
@@ -237,15 +237,19 @@ public class StickmenGameController : MonoBehaviour {
                         if (tb.TrackableName == item.arName)
                         {
                             //下面为发送的文字   
-                            StickmenNetwork.Instance.SendBarrage(item.id, m_SendBarrageInputField.text, () => {
+                            string sentText = m_SendBarrageInputField.text;
+                            StickmenNetwork.Instance.SendBarrage(item.id, sentText, () => {
                                 // display barrage
                                 // 更新弹幕信息
                                 BarrageInfo.BarrageInfoItem bitem = new BarrageInfo.BarrageInfoItem();
-                                // The field is read again when the request completes, so text
-                                // typed in the meantime is what gets added locally.
-                                bitem.text = m_SendBarrageInputField.text;
+                                // The sent text is what gets added locally; text typed in the
+                                // meantime stays in the field.
+                                bitem.text = sentText;
                                 StickmenNetwork.Instance.barrageInfo.items.Add(bitem);
-                                m_SendBarrageInputField.text = string.Empty;
+                                if (m_SendBarrageInputField.text == sentText)
+                                {
+                                    m_SendBarrageInputField.text = string.Empty;
+                                }
                                 m_BarrageHint.text = Localization.Instance.L(Locs.L_BARRAGE_HINT_SUCCESS);
 
                                 setBarrageLastingHighlight();
@@ -365,6 +369,9 @@ public class StickmenGameController : MonoBehaviour {
             {
                 Debug.Log("Dataset loaded: " + localPath);
                 tracker.ActivateDataSet(dataset);
+                // A frame before this load may have configured an earlier dataset's trackables;
+                // the next frame configures this one's.
+                m_IsTrackableConfigged = false;
             }
             else
             {

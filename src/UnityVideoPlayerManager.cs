@@ -40,6 +40,7 @@ public class UnityVideoPlayerManager:MonoBehaviour
 	private ScreenOrientation m_CurrentVideoPlayerOrientation;
 	private ScreenOrientation m_LandscapePreciseOritation = ScreenOrientation.LandscapeLeft;
 	private float m_CurrentVideoAspect = 1.0f;
+	private RenderTexture m_TemporaryTexture;
 
 	/// <summary>
 	/// Set on each new video so that Update fills in the total time once, on the first frame while
@@ -132,6 +133,12 @@ public class UnityVideoPlayerManager:MonoBehaviour
 			if (m_UnityVideoPlayer.targetTexture.height != height)
 			{
 				RenderTexture rt = RenderTexture.GetTemporary(1024, height);
+				// The previous video's temporary texture is given back; the inspector's one is kept.
+				if (m_TemporaryTexture != null)
+				{
+					RenderTexture.ReleaseTemporary(m_TemporaryTexture);
+				}
+				m_TemporaryTexture = rt;
 				m_UnityVideoPlayer.targetTexture = rt;
 				m_VideoRawImage.texture = rt;
 			}
@@ -398,9 +405,10 @@ public class UnityVideoPlayerManager:MonoBehaviour
 		updateVideoRect();
 	}
 
-	void FixedUpdate()
+	void LateUpdate()
 	{
-		// Escape (the Android back key) leaves play mode only while a video is playing.
+		// Escape (the Android back key) leaves play mode only while a video is playing. This runs
+		// after every Update, so the scene's own back handlers still see the video playing.
 		if (Input.GetKeyDown (KeyCode.Escape) && GlobalVideoPlayerHelper.IsInUnityVideoPlaying) {
 
 			quitPlayMode(true);

@@ -105,6 +105,8 @@ namespace UnityEngine {
     public class RenderTexture : Texture {
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
+        public static void ReleaseTemporary(RenderTexture temp) { }
+        public static RenderTexture active { get; set; }
     }
 
     public class Sprite : Object {

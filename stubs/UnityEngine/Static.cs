@@ -14,6 +14,7 @@ namespace UnityEngine {
 
     public enum KeyCode { None, Escape, Space, Return }
     public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = LandscapeLeft }
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
     public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp }
     public enum SystemLanguage { ChineseSimplified, ChineseTraditional, English }
     public enum FullScreenMovieControlMode { Full, Minimal, Hidden }
@@ -59,6 +60,10 @@ namespace UnityEngine {
         public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
     }
 
+    public struct Touch {
+        public TouchPhase phase { get; set; }
+    }
+
     public static class Input {
         static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_Pressed = new HashSet<KeyCode>();
@@ -70,7 +75,10 @@ namespace UnityEngine {
             s_Pressed.Clear();
         }
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
-        public static int touchCount { get; set; }
+        /// <summary>The player has no touch screen: there are no touches.</summary>
+        static readonly Touch[] s_Touches = new Touch[0];
+        public static int touchCount { get { return s_Touches.Length; } }
+        public static Touch GetTouch(int index) { return s_Touches[index]; }
         public static DeviceOrientation deviceOrientation { get; set; } = DeviceOrientation.Portrait;
     }
 

@@ -30,6 +30,22 @@ namespace Stickmen.Tests {
         }
 
         [Fact]
+        public void AVideoWhoseDownloadFailedShowsItsErrorWhenItsPictureIsFoundAgain() {
+            FakeServer server = FakeServer.Start();
+            server.State.Ar[0].Video = "files/video/missing.mp4";
+            string output = App.Run(server, App.NewData(), ScanGate("wait 2", "scan ar_library", "wait 1", "scan ar_gate", "wait 1", "show"));
+            Assert.DoesNotContain("NullReferenceException", output);
+            Assert.Contains("VideoHint: 视频播放出错", output.Substring(output.LastIndexOf("scene: AR_SCAN")));
+        }
+
+        [Fact]
+        public void EscapeFromTheLocalVideoPageGoesBackToScanningOnly() {
+            string[] openAndBack = { "click LocalVideos", "wait 0.5", "key Escape", "wait 1" }; // a frame runs one or two fixed steps
+            string output = App.Run(FakeServer.Start(), App.NewData(), ScanGate(Enumerable.Repeat(openAndBack, 3).SelectMany(c => c).Concat(new[] { "show" }).ToArray()));
+            Assert.DoesNotContain("QuitTitle", output.Substring(output.LastIndexOf("scene: AR_SCAN")));
+        }
+
+        [Fact]
         public void SendingACommentPostsItAndAnEmptyOneIsRefused() {
             FakeServer server = FakeServer.Start();
             string output = App.Run(server, App.NewData(), ScanGate("wait 0.5", "tap StickmenGameController.OnSendBarrage", "show",

@@ -106,7 +106,7 @@ public class DisplayOrientationProxy
                 {
                     if (Screen.height < Screen.width)
                     {
-                        Screen.SetResolution(Screen.width, Screen.height, true);
+                        Screen.SetResolution(Screen.height, Screen.width, true);
                     }
 
                     Screen.autorotateToLandscapeLeft = false;

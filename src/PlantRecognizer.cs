@@ -164,8 +164,12 @@ public class PlantRecognizer : MonoBehaviour
         // until resetUI.
         if (tex)
         {
-            cachedImage = new Texture2D(tex.width / 2, tex.height / 2, TextureFormat.RGB24, false);
+            cachedImage = new Texture2D(tex.width, tex.height, TextureFormat.RGB24, false);
+            // ReadPixels reads the active render texture, so the captured frame is made active.
+            RenderTexture previous = RenderTexture.active;
+            RenderTexture.active = tex;
             cachedImage.ReadPixels(new UnityEngine.Rect(0,0, tex.width, tex.height), 0, 0);
+            RenderTexture.active = previous;
             //preview it
             if (uiImgPreview)
             {
@@ -211,6 +215,7 @@ public class PlantRecognizer : MonoBehaviour
 
         // An empty or null key covers both a network failure and a reply the handler rejects.
         m_RequestRandomKey = m_ServerDataHandler.checkServerAuthority(getRandom.downloadHandler.text);
+        getRandom.Dispose();
         if (string.IsNullOrEmpty(m_RequestRandomKey))
         {
             DoozyUI.UIManager.SendGameEvent("CannotConnectToServer");
@@ -239,6 +244,7 @@ public class PlantRecognizer : MonoBehaviour
 
         // get result from server
         PlantRecognizeDataHandler.VerifyResult verifyResult = m_ServerDataHandler.getServiceState(postRequest.downloadHandler.text);
+        postRequest.Dispose();
         // Step 2: only a Valid state lets the photo go to the image service; every other state
         // shows its own notice and stops.
         if (verifyResult.m_ServiceState != PlantRecognizeDataHandler.ServiceState.Valid)

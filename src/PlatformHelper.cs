@@ -18,7 +18,9 @@ public static class PlatformHelper {
 			// Calls pickPortraitImage on the current activity, so the host activity class must
 			// define that method.
 			activity.Call("pickPortraitImage", new object[] {cbGameObjectName, cbMethodName});
+			activity.Dispose();
 		}
+		unityJC.Dispose();
 	}
 
 		/* GetNextSceneName

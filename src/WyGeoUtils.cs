@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 using LitJson;
 
@@ -34,8 +35,8 @@ public struct GeoCoord
 			{
 				// A failed parse may leave lng set and lat at 0; a string with no comma gives
 				// (0,0) with no warning.
-				if(double.TryParse(splits[0], out gc.lng)
-				   && double.TryParse(splits[1], out gc.lat))
+				if(double.TryParse(splits[0], NumberStyles.Float, CultureInfo.InvariantCulture, out gc.lng)
+				   && double.TryParse(splits[1], NumberStyles.Float, CultureInfo.InvariantCulture, out gc.lat))
 				{}
 				else
 				{
@@ -52,10 +53,10 @@ public struct GeoCoord
 		{
 			if (jdLat.IsString && jdLng.IsString)
 			{
-				// Like ParseCoord, this uses the current culture for parsing, and lat may be set
-				// even when lng fails.
-				return double.TryParse(jdLat.ValueAsString(), out this.lat) 
-					&& double.TryParse(jdLng.ValueAsString(), out this.lng);
+				// Like ParseCoord, this parses with the invariant culture, and lat may be set even
+				// when lng fails.
+				return double.TryParse(jdLat.ValueAsString(), NumberStyles.Float, CultureInfo.InvariantCulture, out this.lat) 
+					&& double.TryParse(jdLng.ValueAsString(), NumberStyles.Float, CultureInfo.InvariantCulture, out this.lng);
 			}
 			else if(jdLat.IsDouble && jdLng.IsDouble)
 			{
@@ -69,8 +70,8 @@ public struct GeoCoord
 
 	public override string ToString ()
 	{
-		// Writes the same "lng,lat" order that ParseCoord reads.
-		return lng.ToString() + sperator + lat.ToString();
+		// Writes the same "lng,lat" order, and the same invariant culture, that ParseCoord reads.
+		return lng.ToString(CultureInfo.InvariantCulture) + sperator + lat.ToString(CultureInfo.InvariantCulture);
 	}
 }
 
@@ -109,8 +110,8 @@ public static class WyGeoUtils
 				break;
 			}
 		}
-		// Negative distances, or distances past 1005, leave i equal to the array length, and this
-		// line throws.
-		return BaiduMapLevelIndex[i];
+		// Negative distances, or distances past 1005, leave i equal to the array length, and get
+		// the last level.
+		return BaiduMapLevelIndex[Mathf.Min(i, BaiduMapLevelIndex.Length - 1)];
 	}
 }

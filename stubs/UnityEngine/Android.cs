@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace UnityEngine {
 
-    public class AndroidJavaObject {
+    public class AndroidJavaObject : IDisposable {
         /// <summary>What the native app answers to each method, as the player was told.</summary>
         public static readonly Dictionary<string, string> Answers = new Dictionary<string, string>();
         readonly string m_ClassName;
@@ -25,6 +25,7 @@ namespace UnityEngine {
         public void Call(string methodName, params object[] args) { Answer(typeof(object), methodName, args); }
         public void CallStatic(string methodName, params object[] args) { Answer(typeof(object), methodName, args); }
         public T CallStatic<T>(string methodName, params object[] args) { return (T)Answer(typeof(T), methodName, args); }
+        public void Dispose() { }
         public T GetStatic<T>(string fieldName) {
             return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(m_ClassName + "." + fieldName) : default(T);
         }

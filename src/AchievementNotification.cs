@@ -47,7 +47,7 @@ public class AchievementNotification : MonoBehaviour
             {
                 m_animator.Play(m_hideAnimation);
             }
-            StartCoroutine("DestroyNotification", m_hideTime);
+            Invoke("DestroyNotification", m_hideTime);
         }
     }
 

@@ -581,6 +581,7 @@ public class QAGame : MonoBehaviour
         isAvaiableCampaign = campaignTimeLeft >= 0;
         if(campaignData.activeCampaignTarget.campaignState == StickmenCampaign.CampaignState.Finished)
         {
+            isAvaiableCampaign = false;
             setCampaignExipred();
         }
         else if(!isAvaiableCampaign)

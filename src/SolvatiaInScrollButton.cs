@@ -42,12 +42,12 @@ public class SolvatiaInScrollButton : Button
     }
 
     /// <summary>
-    /// Called by the scroll rect's proximateClick; it clicks only after a press on this button and
-    /// always returns to Idle, so one press gives at most one click.
+    /// Called by the scroll rect's proximateClick; it clicks only after a press on this button while
+    /// it is interactable, and always returns to Idle, so one press gives at most one click.
     /// </summary>
     public void OnOuterScrollApproximateEndDrag()
     {
-        if (mCustomClickState == InScrollClickState.PressDown)
+        if (mCustomClickState == InScrollClickState.PressDown && IsInteractable())
         {
             onClick.Invoke();
         }
@@ -59,8 +59,9 @@ public class SolvatiaInScrollButton : Button
     /// The nearest SolvatiaScrollRect ancestor is found once and cached; with no such ancestor the
     /// button never receives end-drag clicks.
     /// </summary>
-    private void OnEnable()
+    protected override void OnEnable()
     {
+        base.OnEnable();
         if (m_autoRegister)
         {
             if (m_scroll == null)
@@ -87,8 +88,9 @@ public class SolvatiaInScrollButton : Button
     /// Removes the listener added in OnEnable so a disabled button is not clicked and enable cycles
     /// do not stack listeners.
     /// </summary>
-    private void OnDisable()
+    protected override void OnDisable()
     {
+        base.OnDisable();
         if (m_autoRegister && m_scroll != null)
         {
             m_scroll.proximateClick.RemoveListener(OnOuterScrollApproximateEndDrag);

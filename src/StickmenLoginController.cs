@@ -84,10 +84,11 @@ public class StickmenLoginController : MonoBehaviour {
                 {
                     if (StickmenNetwork.Instance.loginResult != null && StickmenNetwork.Instance.loginResult.otherPermission)
                     {
-                        // This branch loads the main page synchronously and then still starts the
-                        // async loader.
+                        // This branch loads the main page synchronously, so the async loader is not
+                        // started.
                         AsyncSceneName = m_MainPage;
                         SceneManager.LoadScene(m_MainPage);
+                        return;
                     }
                     else if (GlobalSettings.STICKMEN_PHASE_1)
                     {

@@ -40,6 +40,10 @@ public class UIAchievementPage : MonoBehaviour
     private void OnEnable()
     {
         m_progress.SetActive(true);
+        if (m_failedTip)
+        {
+            m_failedTip.SetActive(false);
+        }
 
         // resize cell size to fit screen width
         float contentWidth = m_contentView.rect.width - m_grid.padding.left - m_grid.padding.right - (m_cellNumber - 1) * m_grid.spacing.x;

@@ -138,8 +138,6 @@ public class UICaptureBallConsole : MonoBehaviour {
     // 通知服务器开始和停止变更倒计时的回调
     private void onCaptureBallStateChanged(StickmenNetwork.RequestResult result, bool toggleState, string content)
     {
-        // On a successful stop request with a code other than 1, no state is set and the console
-        // stays in Operating with both buttons disabled.
         if (result == StickmenNetwork.RequestResult.Succeed)
         {
             // 检查返回错误码是否是活动正在进行
@@ -176,6 +174,12 @@ public class UICaptureBallConsole : MonoBehaviour {
                 {
                     // 请求成功关闭后，返回成功
                     setState(StateCode.Stop);
+                }
+                else
+                {
+                    // A refused stop leaves the ball as it was, so the state from before the press
+                    // comes back.
+                    setState(mPrevState);
                 }
             }
         }

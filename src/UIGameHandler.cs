@@ -517,7 +517,7 @@ public class UIGameHandler : MonoBehaviour {
 			{
 				finishTransitionPage();
 			}
-			else if (m_InUITraisionCountDown != ((int)m_CurrentTraisionCount+1))
+			else if (m_InUITraisionCountDown != (Mathf.FloorToInt(m_CurrentTraisionCount)+1))
 			{
 				m_InUITraisionCountDown--;
 				// Reaching zero ends the transition right away, so "0" is never written to the

@@ -41,9 +41,13 @@ public class UILeaderboardManager : UIAutoLayoutScorllList
 
     private void onFetchingDataFinished(StickmenNetwork.RequestResult result)
     {
+        // A board exited while the request was pending has no campaign, and is not filled.
         if (result == StickmenNetwork.RequestResult.Succeed)
         {
-            m_TargetCampaign.updatePaticipantsMarks(onCampaignDataPrepared);
+            if (m_TargetCampaign != null)
+            {
+                m_TargetCampaign.updatePaticipantsMarks(onCampaignDataPrepared);
+            }
         }
         else
         {
@@ -58,6 +62,10 @@ public class UILeaderboardManager : UIAutoLayoutScorllList
         {
             m_TargetCampaign = null;
             DoozyUI.UIManager.SendGameEvent("NetworkGetDataError");
+            return;
+        }
+        if (m_TargetCampaign == null)
+        {
             return;
         }
         // The list is shown only once both requests have succeeded.

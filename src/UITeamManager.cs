@@ -317,6 +317,12 @@ public class UITeamManager : MonoBehaviour
 	}
 	private void OnJoinTeamCallback(CampaignTeam targetTeam, CampaignTeam.JoinState joinResult)
 	{
+		if (m_TargetCampaign == null)
+		{
+			ClearJoinTeamCommand();
+			return;
+		}
+
 		// A dismissed team is handled along with success because the server's reply is final in
 		// both cases. The stale team is dropped from the local list instead of just reporting an
 		// error.
@@ -415,6 +421,14 @@ public class UITeamManager : MonoBehaviour
 	}
 	private void OnCreateNewTeamCallback(CampaignTeam.CreateState createResult, int teamID)
 	{
+		// A reply to a panel closed meanwhile only clears the pending command; the team list is
+		// fetched again when the panel opens.
+		if (m_TargetCampaign == null)
+		{
+			mTeamCreationCommand = null;
+			return;
+		}
+
 		if (createResult == CampaignTeam.CreateState.Succeed)
 		{ 
 			// refresh current campaign's team lists
@@ -504,9 +518,9 @@ public class UITeamManager : MonoBehaviour
 	{
 		if (state == CampaignTeam.QuitState.Succeed)
 		{
-			// The pending team must belong to the campaign on screen. Otherwise the reply is
-			// logged and the local lists are left as they are.
-			if (m_TargetCampaign.campaignUID == mTeamMemberRemoveCommand.team.campaignUID)
+			// The pending team must belong to the campaign on screen, and the panel must be open.
+			// Otherwise the reply is logged and the local lists are left as they are.
+			if (m_TargetCampaign != null && m_TargetCampaign.campaignUID == mTeamMemberRemoveCommand.team.campaignUID)
 			{ 
 				m_TargetCampaign.removeTeam(mTeamMemberRemoveCommand.team);
 
@@ -531,8 +545,7 @@ public class UITeamManager : MonoBehaviour
 	{
 		if (mTeamMemberRemoveCommand != null)
 		{
-			// member may be null if the pending command came from onRequestDismissTeam.
-			Debug.LogWarning("Has Quit Team Command hot processed:" + mTeamMemberRemoveCommand.member.friendlyName);
+			Debug.LogWarning("Has Quit Team Command hot processed:" + mTeamMemberRemoveCommand.team.friendlyName);
 			return;
 		}
 
@@ -577,7 +590,7 @@ public class UITeamManager : MonoBehaviour
 	{
 		if (state == CampaignTeam.QuitState.Succeed)
 		{
-			if (m_TargetCampaign.campaignUID == mTeamMemberRemoveCommand.team.campaignUID)
+			if (m_TargetCampaign != null && m_TargetCampaign.campaignUID == mTeamMemberRemoveCommand.team.campaignUID)
 			{
 				mTeamMemberRemoveCommand.team.removeMember(mTeamMemberRemoveCommand.member);
 
@@ -665,9 +678,9 @@ public class UITeamManager : MonoBehaviour
 	{
 		if (result == StickmenNetwork.RequestResult.Succeed)
 		{
-			// A completed reply with no team means the team no longer exists, so the view drops
-			// back to the team list.
-			if (targetTeam == null)
+			// A completed reply with no team means the team no longer exists, so the member view
+			// drops back to the team list.
+			if (targetTeam == null && m_TeamViewState == TeamViewState.MemberView)
 			{ 
 				setToTeamSelectionPage();
 				DoozyUI.UIManager.SendGameEvent("UpdateTeamError_Dismissed");

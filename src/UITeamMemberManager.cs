@@ -130,8 +130,10 @@ public class UITeamMemberManager : UIAutoLayoutScorllList
 			UIMemberUnits uimemberUnit = unit as UIMemberUnits;
 			if (uimemberUnit != null)
 			{
-				// Only a captain in a free-team campaign gets members who can be removed.
-				bool dissmissible = cpn.teamType == StickmenCampaign.CampaignTeamType.FreeTeam;
+				// Only a captain in a free-team campaign that is not running gets members who can be
+				// removed.
+				bool dissmissible = cpn.teamType == StickmenCampaign.CampaignTeamType.FreeTeam &&
+					cpn.campaignState != StickmenCampaign.CampaignState.Running;
 				uimemberUnit.updateUnitProperty(m_IsCaptain && dissmissible, m_TargetTeam.userInfo.uid);
 				
 			}

@@ -134,7 +134,7 @@ public class UIUserInfoPage : MonoBehaviour {
 			UserDataInfo dataInfo = StickmenNetwork.Instance.userDataManager.loginedUser;
 			StickmenNetwork.Instance.onSubmitUserPortrait(dataInfo, newPortraitPath, onUserDataSyncFinished);
 		} else {
-			onUserDataSyncFinished (StickmenNetwork.RequestResult.Succeed);	
+			onUserDataSyncFinished (resultCod);	
 		}	
 	}
 

@@ -26,7 +26,10 @@ namespace UnityEngine {
 
 namespace UnityEngine.EventSystems {
 
-    public class UIBehaviour : MonoBehaviour { }
+    public class UIBehaviour : MonoBehaviour {
+        protected virtual void OnEnable() { }
+        protected virtual void OnDisable() { }
+    }
 
     public class BaseEventData { }
 
@@ -62,6 +65,7 @@ namespace UnityEngine.UI {
 
     public class Selectable : UIBehaviour {
         public bool interactable = true;
+        public virtual bool IsInteractable() { return interactable; }
         public virtual void OnPointerDown(PointerEventData eventData) { }
         public virtual void OnPointerUp(PointerEventData eventData) { }
         public virtual void OnPointerExit(PointerEventData eventData) { }

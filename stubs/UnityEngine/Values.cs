@@ -63,6 +63,7 @@ namespace UnityEngine {
         public static int Min(int a, int b) { return Math.Min(a, b); }
         public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
         public static float Clamp01(float v) { return Clamp(v, 0, 1); }
+        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
     }
 
     public static class Random {

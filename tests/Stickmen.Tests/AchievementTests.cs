@@ -24,6 +24,15 @@ namespace Stickmen.Tests {
         }
 
         [Fact]
+        public void ExitRemovesTheUnlockNoticeAfterItsHideTime() {
+            string output = App.Run(FakeServer.Start(), App.NewData(), new[] { "native GetOutdoorStepsCount 600" }.Concat(App.Login("student1", "pass1"))
+                .Concat(new[] { "tap AchievementNotification.exit", "show", "wait 1.5", "show" }).ToArray());
+            string[] shown = output.Split("scene: ").Skip(1).ToArray();
+            Assert.Contains("UnlockIcon <image walk_copper", shown[0]);
+            Assert.DoesNotContain("UnlockIcon", shown[1]);
+        }
+
+        [Fact]
         public void ALoginRestoresTheProgressKeptOnTheServer() {
             FakeServer server = FakeServer.Start();
             server.State.Users.Find(u => u.Id == 1).CustomKeyValue = JToken.Parse(

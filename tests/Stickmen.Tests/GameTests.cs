@@ -39,6 +39,31 @@ namespace Stickmen.Tests {
         }
 
         [Fact]
+        public void EachDigitOfTheTransitionCountdownShowsForOneSecond() {
+            FakeServer server = FakeServer.Start();
+            string output = App.Run(server, App.NewData(), App.Login("student1", "pass1").Concat(new[] {
+                "click CampaignUnit(Clone)", "click EnterCampaign", "type CampaignCode 1111", "click CommitCode" })
+                .Concat(Enumerable.Repeat(new[] { "wait 0.1", "show" }, 60).SelectMany(c => c)).ToArray());
+            int[] samples = new[] { 3, 2, 1 }.Select(n => output.Split("Countdown: " + n + "\n").Length - 1).ToArray();
+            // 1 shows as long as each of 3 and 2, not twice as long
+            Assert.True(samples[1] >= 2 && samples[2] * 4 < (samples[0] + samples[1]) * 3, string.Join(" ", samples));
+        }
+
+        [Fact]
+        public void AFinishedCampaignShowsTheExpiredPageWithoutQuestions() {
+            FakeServer server = FakeServer.Start();
+            // the team hunt as an indoor quiz that ends between the code check and its team entering it
+            server.State.Campaign(2).Type = "indoor";
+            server.State.Campaign(2).Finish = ServerState.Now().AddSeconds(20);
+            string output = App.Run(server, App.NewData(), App.Login("student2", "pass2").Concat(new[] {
+                "click CampaignUnit(Clone)#3", "click EnterCampaign", "type CampaignCode 2222", "click CommitCode", "wait 16",
+                "click TeamEnterCampaign", "wait 6", "show" }).ToArray());
+            string game = output.Substring(output.LastIndexOf("scene:"));
+            Assert.Contains("FinishText: 活动已结束", game);
+            Assert.DoesNotContain("QuestionText", game);
+        }
+
+        [Fact]
         public void TheTimesUpPageShowsWhenTheTimeLimitRunsOut() {
             FakeServer server = FakeServer.Start();
             server.State.Campaign(1).TimeLimit = 1;

@@ -37,6 +37,16 @@ namespace Stickmen.Tests {
         }
 
         [Fact]
+        public void ABoardExitedWhileItLoadsStaysClosedAndOpensAgainLater() {
+            FakeServer server = FakeServer.Start();
+            string output = App.Run(server, App.NewData(), App.Login("student1", "pass1").Concat(Open)
+                .Concat(new[] { "click DetailLeaderboard", "click ExitLeaderboard", "wait 2", "show", "click DetailLeaderboard", "wait 3", "show" }).ToArray());
+            string[] shown = output.Split("scene: ").Skip(1).ToArray();
+            Assert.DoesNotContain("ExitLeaderboard", shown[0]);
+            Assert.Contains("RankName: Bob", shown[1]);
+        }
+
+        [Fact]
         public void ShareWritesTheClippedAreaAsPngAndHandsItsPathToTheNativeApp() {
             FakeServer server = FakeServer.Start();
             string data = App.NewData();

@@ -28,10 +28,13 @@ namespace Stickmen.Tests {
         }
 
         [Fact]
-        public void ARunningCampaignLocksTheCaptainsDismiss() {
+        public void ARunningCampaignLocksTheCaptainsDismissAndRemove() {
             FakeServer server = FakeServer.Start();
-            // student2 is the captain of the Red Team in the running team hunt
+            // student2 is the captain of the Red Team in the running team hunt, with Alice in it
+            server.State.Team(100).Members.Add(1);
             string output = Run(server, "student2", "pass2", "show", "click TeamOperation", "wait 1");
+            Assert.Contains("MemberName: Alice", output);
+            Assert.DoesNotContain("RemoveMember", output);
             Assert.Contains("TeamOperation <button> (not interactable)", output);
             Assert.Contains("command failed: TeamOperation is not interactable", output);
             Assert.DoesNotContain("/leave", output);

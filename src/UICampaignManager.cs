@@ -37,13 +37,16 @@ public class UICampaignManager : MonoBehaviour
 
         // A refresh only happens once the server campaign list request returns, and it happens
         // whatever result code comes back. Passing true keeps the initial load from showing the
-        // "refreshed" or "failed" toast.
-        StickmenNetwork.Instance.OnGetServerCampaignList((StickmenNetwork.RequestResult resultCode) =>
+        // "refreshed" or "failed" toast. Without the network singleton nothing is requested.
+        if (null != StickmenNetwork.Instance)
         {
-            RequestServerData(true);
-        });
+            StickmenNetwork.Instance.OnGetServerCampaignList((StickmenNetwork.RequestResult resultCode) =>
+            {
+                RequestServerData(true);
+            });
 
-        StickmenNetwork.Instance.CheckStepCounts();
+            StickmenNetwork.Instance.CheckStepCounts();
+        }
 
         // The flag is static, so the drag-to-refresh hint shows once per login and not every time
         // this scene starts. ConfirmLogout clears it again.

@@ -59,6 +59,7 @@ public class UILeaderboardPhotoCliper : MonoBehaviour
         if (tex != null)
         {
             byte[] bytes = tex.EncodeToPNG();
+            Destroy(tex);
             string photoFileName = writeByteToFile(bytes, GlobalSettings.ShareTempPath());
             if (triggerShareAfterPhoto)
             {

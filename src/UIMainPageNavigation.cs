@@ -94,7 +94,7 @@ public class UIMainPageNavigation : MonoBehaviour
     #endregion
 
     #region Return KeyCode
-    void FixedUpdate()
+    void Update()
     {
         if(Input.GetKeyDown(KeyCode.Escape))
         {

@@ -50,7 +50,8 @@ public class UIPanelVideoSlot : MonoBehaviour
                         cacheItem.thumb_name,
                         (bool bSuccess, string path, WWW www) =>
                     {
-                        if (bSuccess && www.texture != null)
+                        // A slot destroyed before the download ends takes no texture.
+                        if (bSuccess && www.texture != null && this != null)
                         {
                             m_ThumbPath = path;
                             // The thumbnail path is recorded only on successful download, so
@@ -70,7 +71,7 @@ public class UIPanelVideoSlot : MonoBehaviour
         Texture prevTex = previewImg.texture;
         previewImg.texture = null;
 
-        Resources.UnloadAsset(prevTex);
+        Destroy(prevTex);
     }
 
     public string videoPath

@@ -117,7 +117,6 @@ namespace UnityEngine {
         /// <summary>The project's resources: a blank placeholder of the asked type, named by its path.</summary>
         public static T Load<T>(string path) where T : Object, new() { return new T { name = path }; }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 
     public static class JsonUtility {

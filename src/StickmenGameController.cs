@@ -403,7 +403,7 @@ public class StickmenGameController : MonoBehaviour {
                         tb.gameObject.AddComponent<SendMessageTrackableEventHandler>();
                         tb.gameObject.AddComponent<TurnOffBehaviour>();
                         tb.transform.position = new Vector3(0, 0, -100);
-                        GameObject videoMountNode = (GameObject)Instantiate(m_ARVideoPrefab, tb.transform, false);
+                        GameObject videoMountNode = Instantiate(m_ARVideoPrefab, tb.transform, false);
 
                         VideoNameBehaviour temp = videoMountNode.GetComponent<VideoNameBehaviour>();
                         temp.videoUrl = item.videoFile;

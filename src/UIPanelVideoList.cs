@@ -52,7 +52,7 @@ public class UIPanelVideoList : MonoBehaviour
                     heightVal += go.transform.GetComponent<RectTransform>().sizeDelta.y;
                     // Adds spacing after every row, including the last, so the height exceeds the
                     // rows by one spacing.
-                    heightVal += (float)m_ListRoot.spacing;
+                    heightVal += m_ListRoot.spacing;
 
                     slot = item.slot0;
                 }

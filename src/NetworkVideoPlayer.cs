@@ -34,8 +34,6 @@ public class NetworkVideoPlayer : MonoBehaviour
 						m_VideoPlayer.url = "file://" + path;
 						m_VideoPlayer.Prepare();
 						
-						var scale = m_VideoPlayer.aspectRatio;
-						
 						m_VideoPlayer.Play();
 					}
 				}, null);

@@ -501,11 +501,11 @@ public class NetworkVideoPlaybackBehaviour : MonoBehaviour
     {
         sLoadingLocked = true;
 
-        string filename2 = StickmenGameController.GetRealLocalPath(mLocalPath);
+        string realLocalPath = StickmenGameController.GetRealLocalPath(mLocalPath);
 
         // Loads without autoplay at position 0. Any saved resume position is applied later, in
         // PrepareVideo.
-        if (mVideoPlayer.Load(filename2, mMediaType, false, 0.0f))
+        if (mVideoPlayer.Load(realLocalPath, mMediaType, false, 0.0f))
         {
             yield return new WaitForEndOfFrame();
 

@@ -405,10 +405,10 @@ public class StickmenGameController : MonoBehaviour {
                         tb.transform.position = new Vector3(0, 0, -100);
                         GameObject videoMountNode = Instantiate(m_ARVideoPrefab, tb.transform, false);
 
-                        VideoNameBehaviour temp = videoMountNode.GetComponent<VideoNameBehaviour>();
-                        temp.videoUrl = item.videoFile;
-                        temp.thumbUrl = item.thumb;
-                        temp.scanThumbUrl = item.scanThumb;
+                        VideoNameBehaviour videoNameBehaviour = videoMountNode.GetComponent<VideoNameBehaviour>();
+                        videoNameBehaviour.videoUrl = item.videoFile;
+                        videoNameBehaviour.thumbUrl = item.thumb;
+                        videoNameBehaviour.scanThumbUrl = item.scanThumb;
                     }
                 }
                 // Set inside the trackable loop, so this flag stays false only when no trackables

@@ -86,7 +86,7 @@ public class NativeInteractive : MonoBehaviour
             string sessionId = result.sessionId;
             string CSRF = result.csrftoken;
             
-            PlatformHelper.CallTransToNavitePage(1, CampaignIndexForNative, sessionId, CSRF);
+            PlatformHelper.CallTransToNavitePage((int)NativeSceneType.CampaignEntrance, CampaignIndexForNative, sessionId, CSRF);
         }
         else if (PrevFinishedScene != InnerSceneType.None)
         {

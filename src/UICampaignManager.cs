@@ -122,7 +122,7 @@ public class UICampaignManager : MonoBehaviour
                 // state cast to int.
                 if((int)item.campaignState == mCampaignFilter || mCampaignFilter == -1)
                 {
-                    var child = Instantiate(m_CampaignUnitPrefab, m_UnitAnchor) as GameObject;
+                    var child = Instantiate(m_CampaignUnitPrefab, m_UnitAnchor);
                     var ui = child.GetComponent<UICampaignUnit>();
                     var solvatiaScroll = child.GetComponent<SolvatiaInScrollButton>();
                     if(null != solvatiaScroll)

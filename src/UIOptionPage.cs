@@ -34,7 +34,7 @@ public class UIOptionPage : MonoBehaviour {
             // entry added before Max gets one automatically.
             for (int i = (int)TypeSet.UserSet; i < (int)TypeSet.Max; i++)
             {
-                GameObject labelgo = GameObject.Instantiate(labelPrefab, anchor) as GameObject;
+                GameObject labelgo = GameObject.Instantiate(labelPrefab, anchor);
                 UIButtonLabel curLabel = labelgo.GetComponent<UIButtonLabel>();
                 if (curLabel != null)
                 {

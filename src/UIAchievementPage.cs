@@ -74,9 +74,9 @@ public class UIAchievementPage : MonoBehaviour
                     // Cells are filled as 5 levels by 4 types in row order, so the grid is
                     // expected to hold at least 20 items; index advances even when a slot has no
                     // definition, leaving that cell unchanged.
-                    for (int l = 0; l < 5; l++)
+                    for (int l = 0; l < (int)AchievementManager.AchievementLevel.E_COUNT; l++)
                     {
-                        for (int i = 0; i < 4; i++)
+                        for (int i = 0; i < (int)AchievementManager.AchievementType.E_COUNT; i++)
                         {
                             AchievementDefine tempDefine = null;
                             foreach (var item in achievements)

@@ -49,13 +49,13 @@ public class UIAchievementPage : MonoBehaviour
         float contentWidth = m_contentView.rect.width - m_grid.padding.left - m_grid.padding.right - (m_cellNumber - 1) * m_grid.spacing.x;
         // For example 800 width, 20 padding each side, 10 spacing, 4 cells and a 180 design width:
         // (800-40-30)/4/180 ≈ 1.01.
-        float _cellSize = contentWidth / m_cellNumber / m_cellSize.x;
-        float _height = m_cellSize.y * _cellSize;
-        contentWidth = m_cellSize.x * _cellSize;
+        float cellScale = contentWidth / m_cellNumber / m_cellSize.x;
+        float _height = m_cellSize.y * cellScale;
+        contentWidth = m_cellSize.x * cellScale;
         m_grid.cellSize = new Vector2(contentWidth, _height);
         //resize scale cell content
         AchievementItem[] items = m_contentView.GetComponentsInChildren<AchievementItem>(true);
-        Vector2 vecitemSize = new Vector2(_cellSize, _cellSize);
+        Vector2 vecitemSize = new Vector2(cellScale, cellScale);
         foreach (var item in items)
         {
             item.setSize(vecitemSize);

@@ -124,10 +124,10 @@ public class UICampaignManager : MonoBehaviour
                 {
                     var child = Instantiate(m_CampaignUnitPrefab, m_UnitAnchor);
                     var ui = child.GetComponent<UICampaignUnit>();
-                    var solvatiaScroll = child.GetComponent<SolvatiaInScrollButton>();
-                    if(null != solvatiaScroll)
+                    var inScrollButton = child.GetComponent<SolvatiaInScrollButton>();
+                    if(null != inScrollButton)
                     {
-                        m_CustomScroll.proximateClick.AddListener(solvatiaScroll.OnOuterScrollApproximateEndDrag);
+                        m_CustomScroll.proximateClick.AddListener(inScrollButton.OnOuterScrollApproximateEndDrag);
                     }
 
                     ui.initCampaignData(item, onClickCampaign);

@@ -19,12 +19,12 @@ public class UITeamSelectionManager : UIAutoLayoutScorllList
 
 	public void setTeamSelectionContent(StickmenCampaign targetCpn)
 	{
-		List<UIInScrollListUnitDataInterface> teamMemberTmp = new List<UIInScrollListUnitDataInterface>();
-		foreach (CampaignPaticipantUnit campaign in targetCpn.paticipantsList)
+		List<UIInScrollListUnitDataInterface> teamList = new List<UIInScrollListUnitDataInterface>();
+		foreach (CampaignPaticipantUnit participant in targetCpn.paticipantsList)
 		{
-			teamMemberTmp.Add(campaign);
+			teamList.Add(participant);
 		}
-		setContentList(teamMemberTmp);
+		setContentList(teamList);
 	}
 
 

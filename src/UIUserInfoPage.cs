@@ -58,11 +58,11 @@ public class UIUserInfoPage : MonoBehaviour {
 			// of m_LabelList.
 			for (int i = (int)TypeSet.None + 1; i < (int)TypeSet.Max; i++) {
 				GameObject label = Instantiate (labelPrefab, anchor);
-				UIEditLabel screen = label.GetComponent<UIEditLabel> ();
+				UIEditLabel editLabel = label.GetComponent<UIEditLabel> ();
 
-				innerConstrcutLabel (screen, i, dataInfo);
+				innerConstrcutLabel (editLabel, i, dataInfo);
 
-				m_LabelList.Add (screen);
+				m_LabelList.Add (editLabel);
 			}
 		}
 	}

@@ -432,11 +432,11 @@ public class QAGame : MonoBehaviour
         {
             DirectoryInfo theDir = new DirectoryInfo(path);
             FileInfo[] selFiles = theDir.GetFiles("*", SearchOption.AllDirectories);
-            foreach (FileInfo tso in selFiles)
+            foreach (FileInfo file in selFiles)
             {
-                if (tso.Name.ToLower().EndsWith(".mp4"))
+                if (file.Name.ToLower().EndsWith(".mp4"))
                 {
-                    files.Add(tso);
+                    files.Add(file);
                 }
             }
         }

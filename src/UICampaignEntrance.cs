@@ -350,10 +350,10 @@ public class UICampaignEntrance : MonoBehaviour
     {
         m_LoadingProgress.value = percent;
         // Truncates: 0.857 shows "85%".
-        int sContent = (int)(percent * 100);
+        int shownPercent = (int)(percent * 100);
         if (m_ProgressText != null)
         {
-            m_ProgressText.text = sContent + "%";
+            m_ProgressText.text = shownPercent + "%";
         }
     }
 

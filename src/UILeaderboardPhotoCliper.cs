@@ -77,8 +77,7 @@ public class UILeaderboardPhotoCliper : MonoBehaviour
             Directory.CreateDirectory(folderPath);
         }
 
-        DateTime pDate = new DateTime();
-        pDate = DateTime.Now;
+        DateTime pDate = DateTime.Now;
         // Parts are joined without padding, so different times can give the same name, for example
         // month 1 day 12 and month 11 day 2; an existing file is then kept and its path still
         // returned.

@@ -52,7 +52,7 @@ public class UIMainPageNavigation : MonoBehaviour
     /// </summary>
     public void navToQRScan()
     {
-        PlatformHelper.CallTransToNavitePage(2, 0, string.Empty, string.Empty);
+        PlatformHelper.CallTransToNavitePage((int)NativeInteractive.NativeSceneType.QR_Scan, 0, string.Empty, string.Empty);
     }
     #endregion
 

@@ -71,8 +71,7 @@ public class GameQuestionSet : IComparable<GameQuestionSet>
 			var codeData = jsData[SolvatiaServerJsonKey.QuestAnswer.CODE];
 			if( codeData != null && codeData.IsInt )
 			{
-				ServerCheckState tmpState= ( ServerCheckState ) codeData.ValueAsInt();
-				return tmpState;
+				return ( ServerCheckState ) codeData.ValueAsInt();
 			}
 		}
 		return result;

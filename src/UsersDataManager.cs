@@ -123,11 +123,11 @@ public class UsersDataManager {
         JsonData rootData = JsonMapper.ToObject (content);
         if (rootData != null && rootData.IsArray) {
 
-            IList<JsonData> sata = rootData.ValueAsArray ();
+            IList<JsonData> users = rootData.ValueAsArray ();
 
             // Only entries whose id is an int are used. Known users go through updateContent, so
             // older update_time values are skipped.
-            foreach (JsonData dataJson in sata) {
+            foreach (JsonData dataJson in users) {
                 //被拉取出来的用户列表，不会判断对错，统一为同步的
                 JsonData id = dataJson ["id"];
 

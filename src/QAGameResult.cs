@@ -2,11 +2,11 @@ using UnityEngine;
 
 public class QAGameResult
 {
-    public QAGameResult(int cmIndex, int quesIndex, int s, bool noRectract)
+    public QAGameResult(int cmIndex, int quesIndex, int score, bool noRectract)
     {
         this.campaignIndex = cmIndex;
         this.questionIndex = quesIndex;
-        this.score = s;
+        this.score = score;
         this.no_retract = noRectract;
     }
 

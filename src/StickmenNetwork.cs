@@ -2391,9 +2391,9 @@ public class StickmenNetwork : MonoBehaviour {
     //upload: portraitFile -->local absoultpath
     //other  : campaignportraitUrl-->remoteURL
     public delegate void onSpriteLoad(Sprite spr);
-    public void asyncLoadSprite(onSpriteLoad cb, string param, bool local)
+    public void asyncLoadSprite(onSpriteLoad cb, string portraitUrl, bool local)
     {
-        StartCoroutine(wwwLoadSprite(cb, param, local));
+        StartCoroutine(wwwLoadSprite(cb, portraitUrl, local));
     }
 
     IEnumerator wwwLoadSprite(onSpriteLoad cb, string portraitUrl, bool local)

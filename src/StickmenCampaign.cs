@@ -158,12 +158,12 @@ public class StickmenCampaign : System.IComparable<StickmenCampaign>
         currentContent = content[SolvatiaServerJsonKey.Campaign.TEAM_TYPE];
         if (currentContent != null)
         {
-            string campaignTypeString = currentContent.ValueAsString();
-            if (campaignTypeString.CompareTo(SolvatiaServerJsonKey.Campaign.TEAM_FREE) == 0)
+            string teamTypeString = currentContent.ValueAsString();
+            if (teamTypeString.CompareTo(SolvatiaServerJsonKey.Campaign.TEAM_FREE) == 0)
             {
                 teamType = CampaignTeamType.FreeTeam;
             }
-            else if (campaignTypeString.CompareTo(SolvatiaServerJsonKey.Campaign.TEAM_PRESET) == 0)
+            else if (teamTypeString.CompareTo(SolvatiaServerJsonKey.Campaign.TEAM_PRESET) == 0)
             {
                 teamType = CampaignTeamType.PresetTeam;
             }

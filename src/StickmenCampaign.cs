@@ -684,12 +684,12 @@ public class StickmenCampaign : System.IComparable<StickmenCampaign>
     /// </summary>
     public void constructTransientData(UsersDataManager userDataMgr)
     {
-        bool checkflag = true;
+        bool allInitialized = true;
         foreach (var part in _paticipant)
         {
-            checkflag &= part.initalizeTransientData(userDataMgr);
+            allInitialized &= part.initalizeTransientData(userDataMgr);
         }
-        this.LegalCampaign = checkflag;
+        this.LegalCampaign = allInitialized;
     }
     public bool IsLegalCampaign { get { return LegalCampaign; } }
 

@@ -1360,15 +1360,15 @@ public class CampaignTeam : CampaignPaticipantUnit
     /// </summary>
     public static CreateState ParseCreateState(string jsCreateTeamContent, ref int teamdID)
     {
-        JsonData joinResult = JsonMapper.ToObject(jsCreateTeamContent);
+        JsonData createResult = JsonMapper.ToObject(jsCreateTeamContent);
         CreateState state = CreateState.Unknown;
-        if (joinResult != null)
+        if (createResult != null)
         {
-            state = (CreateState)joinResult["code"].ValueAsInt();
+            state = (CreateState)createResult["code"].ValueAsInt();
 
             if (state == CreateState.Succeed)
             {
-                teamdID = joinResult["id"].ValueAsInt();
+                teamdID = createResult["id"].ValueAsInt();
             }
         }
         return state;

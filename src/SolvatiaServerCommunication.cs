@@ -290,8 +290,6 @@ public class CampaignDataSet
                 this.questionList.Clear();
             }
 
-            int userID = StickmenNetwork.Instance.loginResult.userId;
-
             string filePath = GlobalSettings.GetSchoolCampaignDataFolder(this.schoolID) + "cpn_" + this.activeCampaignTarget.campaignUID + ".quest";
             if (File.Exists(filePath))
             {
@@ -348,8 +346,6 @@ public class CampaignDataSet
             this.campaignsList.Clear();
         }
 
-        int userID = StickmenNetwork.Instance.loginResult.userId;
-
         string filePath = GlobalSettings.GetSchoolCampaignDataFolder(this.schoolID) + CampaignDataSet.CampaignCacheFileName;
         if (File.Exists(filePath))
         {
@@ -396,8 +392,6 @@ public class CampaignDataSet
     /// </summary>
     public void saveCampaignData()
     {
-        int userID = StickmenNetwork.Instance.loginResult.userId;
-
         string filePath = GlobalSettings.GetSchoolCampaignDataFolder(this.schoolID) + CampaignDataSet.CampaignCacheFileName;
         try
         {

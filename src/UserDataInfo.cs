@@ -208,8 +208,6 @@ public class UserDataInfo : UIInScrollListUnitDataInterface
     /// </summary>
     public static UserDataInfo CreateUserDataInfoFromJsonData(int id, JsonData content)
     {
-        UserDataInfo dataInfo = null;
-
         JsonData portraitValue = content["image"];
 
         JsonData friendlyname = content["nickname"];
@@ -221,7 +219,7 @@ public class UserDataInfo : UIInScrollListUnitDataInterface
             datetime = SolvatiaServerTimeUtils.FromServerTimeJson(updateTime);
         }
 
-        dataInfo = new UserDataInfo () {
+        return new UserDataInfo () {
             uid = id,
             schoolID = -1,
             friendlyName = friendlyname != null ? friendlyname.ValueAsString() : string.Empty,
@@ -229,8 +227,6 @@ public class UserDataInfo : UIInScrollListUnitDataInterface
             portraitURL = portraitValue != null ? portraitValue.ValueAsString() : string.Empty,
             lastUpdatedTime = datetime
         };
-
-        return dataInfo;
     }
 
     public bool updateInfo(string resultCommand, string newName)

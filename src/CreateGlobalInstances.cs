@@ -15,7 +15,7 @@ public class CreateGlobalInstances : MonoBehaviour
 		if (ms_PrefabInstance == null)  
 		{  
 			// The static field keeps the prefab to one instance across scene reloads.
-			ms_PrefabInstance = GameObject.Instantiate(m_Prefab) as GameObject;  
+			ms_PrefabInstance = GameObject.Instantiate(m_Prefab);  
 			GameObject.DontDestroyOnLoad(ms_PrefabInstance);
 		}
 		TalkingDataGA.OnStart ("YOUR_TALKINGDATA_APP_ID", "Stickman-II");

@@ -99,7 +99,7 @@ public class GameQuestion
 	/// Resets fields first so a reused object keeps nothing from an earlier parse; the return is
 	/// always true.
 	/// </summary>
-	public bool parseFromString( JsonData jsonStr )
+	public bool parseFromString( JsonData jsData )
 	{
 		_isARTargetReady = false;
 		hasImage = false;
@@ -110,8 +110,8 @@ public class GameQuestion
 		answers.Clear ();
 		correctIndices.Clear ();
 
-		if (jsonStr != null) {
-			JsonData typeData = jsonStr[SolvatiaServerJsonKey.Quest.TYPE];
+		if (jsData != null) {
+			JsonData typeData = jsData[SolvatiaServerJsonKey.Quest.TYPE];
 			// A missing or unknown type falls back to a common question.
 			if( typeData != null && typeData.IsString )
 			{
@@ -134,11 +134,11 @@ public class GameQuestion
 				m_Type = QuestType.CommonQA;
 			}
 
-			var questionData = jsonStr [SolvatiaServerJsonKey.Quest.QUEST];
+			var questionData = jsData [SolvatiaServerJsonKey.Quest.QUEST];
 			if (questionData != null && questionData.IsString)
 				question = questionData.ValueAsString ();
 
-			var answerData = jsonStr [SolvatiaServerJsonKey.Quest.ANSWER];
+			var answerData = jsData [SolvatiaServerJsonKey.Quest.ANSWER];
 			if (answerData != null && answerData.IsArray) 
 			{
 				var jsConArray = answerData.ValueAsArray ();
@@ -159,7 +159,7 @@ public class GameQuestion
 				}
 			}
 
-			var correctData = jsonStr [SolvatiaServerJsonKey.Quest.CORRECT];
+			var correctData = jsData [SolvatiaServerJsonKey.Quest.CORRECT];
 			if( correctData != null )
 			{
 				if( correctData.IsArray )
@@ -186,13 +186,13 @@ public class GameQuestion
 				}
 			}
 
-			var scoreData = jsonStr [SolvatiaServerJsonKey.Quest.SCORE];
+			var scoreData = jsData [SolvatiaServerJsonKey.Quest.SCORE];
 			if (scoreData != null && scoreData.IsInt)
 				score = scoreData.ValueAsInt ();
 
 			if( m_Type == QuestType.AR_Scan )
 			{
-				var scanData = jsonStr [SolvatiaServerJsonKey.Quest.SCAN_INFO];
+				var scanData = jsData [SolvatiaServerJsonKey.Quest.SCAN_INFO];
 				if (scanData != null) 
 				{
 					// Built only when scan info is present; otherwise the earlier value is kept.
@@ -206,7 +206,7 @@ public class GameQuestion
 				}
 			}
 
-			var introVideoData = jsonStr [SolvatiaServerJsonKey.Quest.VIDEO];
+			var introVideoData = jsData [SolvatiaServerJsonKey.Quest.VIDEO];
 			if (introVideoData != null) 
 			{
 				hasVideo = true;
@@ -217,7 +217,7 @@ public class GameQuestion
 				hasVideo = false;
 			}
 
-			var introImgData = jsonStr [SolvatiaServerJsonKey.Quest.IMAGE];
+			var introImgData = jsData [SolvatiaServerJsonKey.Quest.IMAGE];
 			if (introImgData != null) 
 			{
 				hasImage = true;
@@ -228,7 +228,7 @@ public class GameQuestion
 				hasImage = false;
 			}
 
-			var timeLimitData = jsonStr [SolvatiaServerJsonKey.Quest.TIME_LIMIT];
+			var timeLimitData = jsData [SolvatiaServerJsonKey.Quest.TIME_LIMIT];
 			if( timeLimitData != null )
 			{
 				timeLimit = timeLimitData.ValueAsInt();

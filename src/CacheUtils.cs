@@ -17,8 +17,8 @@ public class CacheUtils : MonoBehaviour {
         if (compusersDir.Exists) {
             // Searches subfolders too, which reaches the per-user S…U… folders. Folders themselves
             // are kept.
-            string[] commsgs = Directory.GetFiles(compusersFolder,"*",SearchOption.AllDirectories);
-            foreach (string fn in commsgs) {
+            string[] userFiles = Directory.GetFiles(compusersFolder,"*",SearchOption.AllDirectories);
+            foreach (string fn in userFiles) {
                 // These names must match LocalUserCacheFileName and LocalCacheFile.
                 if (fn.EndsWith("userCache.bin")) {
                     File.Delete(fn);

@@ -11,13 +11,13 @@ public class CacheUtils : MonoBehaviour {
         gameObject.SetActive (false);
     }
     public void clearUserCache() {
-        string compusersFolder = GlobalSettings.GetUsersDataFolder();
-        DirectoryInfo compusersDir = new DirectoryInfo(compusersFolder);
+        string usersFolder = GlobalSettings.GetUsersDataFolder();
+        DirectoryInfo usersDir = new DirectoryInfo(usersFolder);
 
-        if (compusersDir.Exists) {
+        if (usersDir.Exists) {
             // Searches subfolders too, which reaches the per-user S…U… folders. Folders themselves
             // are kept.
-            string[] userFiles = Directory.GetFiles(compusersFolder,"*",SearchOption.AllDirectories);
+            string[] userFiles = Directory.GetFiles(usersFolder,"*",SearchOption.AllDirectories);
             foreach (string fn in userFiles) {
                 // These names must match LocalUserCacheFileName and LocalCacheFile.
                 if (fn.EndsWith("userCache.bin")) {
@@ -30,9 +30,9 @@ public class CacheUtils : MonoBehaviour {
     }
 
     public void clearCampaignCache() {
-        DirectoryInfo compcpnDir = new DirectoryInfo(GlobalSettings.LocalCampaignCache);
+        DirectoryInfo campaignDir = new DirectoryInfo(GlobalSettings.LocalCampaignCache);
 
-        if (compcpnDir.Exists) {
+        if (campaignDir.Exists) {
             DirectoryInfo dirInfo = new DirectoryInfo (GlobalSettings.LocalCampaignCache);
 
             foreach (FileInfo fileInfo in dirInfo.GetFiles("*", SearchOption.AllDirectories)) {

@@ -168,14 +168,14 @@ public class StickmenNetwork : MonoBehaviour {
         }
 
         //cookie cache
-        string cookieFile = GlobalSettings.LoadCookieData();
-        if(string.IsNullOrEmpty(cookieFile))
+        string cookieJson = GlobalSettings.LoadCookieData();
+        if(string.IsNullOrEmpty(cookieJson))
         {
             m_CookieCache = new CookieCache();
         }
         else
         {
-            m_CookieCache = JsonUtility.FromJson<CookieCache>(cookieFile);
+            m_CookieCache = JsonUtility.FromJson<CookieCache>(cookieJson);
         }
 
         //transfer test

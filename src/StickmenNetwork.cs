@@ -360,10 +360,10 @@ public class StickmenNetwork : MonoBehaviour {
                 TransferServerData transData = JsonUtility.FromJson<TransferServerData>(request.downloadHandler.text);
                 if (transData!= null && (!transData.error))
                 {
-                    IosCheck typeCheck = JsonUtility.FromJson<IosCheck>(transData.data);
-                    if (typeCheck != null)
+                    IosCheck iosCheck = JsonUtility.FromJson<IosCheck>(transData.data);
+                    if (iosCheck != null)
                     {
-                        m_IosCheck = typeCheck;
+                        m_IosCheck = iosCheck;
                     }
                 }
             }
@@ -371,10 +371,10 @@ public class StickmenNetwork : MonoBehaviour {
             {
                 if (!request.isError && request.responseCode == 200)
                 {
-					IosCheck typeCheck = JsonUtility.FromJson<IosCheck>(request.downloadHandler.text);
-					if (typeCheck != null)
+					IosCheck iosCheck = JsonUtility.FromJson<IosCheck>(request.downloadHandler.text);
+					if (iosCheck != null)
 					{
-						m_IosCheck = typeCheck;
+						m_IosCheck = iosCheck;
 					}
                 }
             }

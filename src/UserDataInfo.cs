@@ -130,7 +130,7 @@ public class UserDataInfo : UIInScrollListUnitDataInterface
     {
         if (customKeyValue != null)
         {
-            AchieveProgress progress = customKeyValue.getProgress(0);
+            AchieveProgress progress = customKeyValue.getProgress((int)AchievementManager.AchievementType.E_WALKING);
             if (progress != null)
             {
                 return progress.number;

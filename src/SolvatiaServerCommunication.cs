@@ -571,7 +571,6 @@ public class CampaignDataSet
         //要求其他人的数据
         JsonData jsGetUserQuery = new JsonData();
 
-        DateTime earliestTime = DateTime.MaxValue;
         if (inServerQueryList != null && inServerQueryList.Count > 0)
         {
             JsonData jsQueryIDArray = new JsonData();

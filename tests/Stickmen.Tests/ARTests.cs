@@ -60,9 +60,10 @@ namespace Stickmen.Tests {
         public void ACommentThatDoesNotReachTheServerIsNotShownAsSent() {
             FakeServer server = FakeServer.Start();
             StringWriter log = new StringWriter();
-            server.Log = TextWriter.Synchronized(log);
+            TextWriter synced = TextWriter.Synchronized(log);
+            server.Log = synced;
             Task<string> run = Task.Run(() => App.Run(server, App.NewData(), ScanGate("wait 5", "type CommentInput Lovely gate", "tap StickmenGameController.OnSendBarrage", "wait 1", "show")));
-            Assert.True(SpinWait.SpinUntil(() => log.ToString().Contains("GET /api/ar/1/comment"), 60000));
+            Assert.True(SpinWait.SpinUntil(() => { lock (synced) { return log.ToString().Contains("GET /api/ar/1/comment"); } }, 60000));
             server.Stop();
             string shown = run.Result.Substring(run.Result.LastIndexOf("scene: AR_SCAN"));
             Assert.DoesNotContain("评论发送成功", shown);
